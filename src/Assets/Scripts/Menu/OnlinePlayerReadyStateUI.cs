@@ -1,0 +1,14 @@
+using TMPro;
+using UnityEngine;
+
+public class OnlinePlayerReadyStateUI : MonoBehaviour
+{
+    public TextMeshPro playerNameText;
+    public GameObject ready;
+
+
+    void Start()
+    {
+        ready.SetActive(false);
+    }
+}
