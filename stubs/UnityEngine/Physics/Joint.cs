@@ -1,16 +1,11 @@
-// Stand-in for UnityEngine.Joint, ConfigurableJoint, JointDrive and ConfigurableJointMotion: joints keep their
-// settings (an auto-configured connected anchor follows the bodies until auto-configuration is turned off) and are
-// not solved: they hold nothing together, drive nothing and never break (no OnJointBreak).
+// Stand-in for UnityEngine.Joint, ConfigurableJoint, JointDrive and ConfigurableJointMotion: joints keep their settings
+// (an auto-configured connected anchor follows the bodies until auto-configuration is turned off) and are not
+// solved: they hold nothing together, drive nothing and never break (no OnJointBreak).
 using System;
 
 namespace UnityEngine
 {
-    public enum ConfigurableJointMotion
-    {
-        Locked = 0,
-        Limited = 1,
-        Free = 2
-    }
+    public enum ConfigurableJointMotion { Locked = 0, Limited = 1, Free = 2 }
 
     [Serializable]
     public struct JointDrive
@@ -35,14 +30,12 @@ namespace UnityEngine
             set
             {
                 if (autoConfigure && !value)
-                {
                     connectedAnchorValue = AutoConnectedAnchor();
-                }
                 autoConfigure = value;
             }
         }
 
-        // where the anchor is, in the connected body's space (or world space without one)
+        // the anchor in the connected body's space (world space without one)
         public Vector3 connectedAnchor
         {
             get { return autoConfigure ? AutoConnectedAnchor() : connectedAnchorValue; }
@@ -58,12 +51,8 @@ namespace UnityEngine
 
     public class ConfigurableJoint : Joint
     {
-        public ConfigurableJointMotion xMotion = ConfigurableJointMotion.Free;
-        public ConfigurableJointMotion yMotion = ConfigurableJointMotion.Free;
-        public ConfigurableJointMotion zMotion = ConfigurableJointMotion.Free;
-        public ConfigurableJointMotion angularXMotion = ConfigurableJointMotion.Free;
-        public ConfigurableJointMotion angularYMotion = ConfigurableJointMotion.Free;
-        public ConfigurableJointMotion angularZMotion = ConfigurableJointMotion.Free;
+        public ConfigurableJointMotion xMotion = ConfigurableJointMotion.Free, yMotion = ConfigurableJointMotion.Free, zMotion = ConfigurableJointMotion.Free;
+        public ConfigurableJointMotion angularXMotion = ConfigurableJointMotion.Free, angularYMotion = ConfigurableJointMotion.Free, angularZMotion = ConfigurableJointMotion.Free;
         public JointDrive xDrive = new JointDrive { maximumForce = float.MaxValue };
         public JointDrive yDrive = new JointDrive { maximumForce = float.MaxValue };
         public JointDrive angularYZDrive = new JointDrive { maximumForce = float.MaxValue };

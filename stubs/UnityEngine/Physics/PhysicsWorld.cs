@@ -1,7 +1,7 @@
-// Stand-in for Unity's physics scene (PhysX), run on Engine.PhysicsStep: integrates rigidbodies, pushes dynamic colliders
-// out of static or kinematic solid ones (along the least-penetrated axis, no bounce, no friction) and sends
-// OnTriggerEnter/Exit and OnCollisionEnter/Exit with Unity's rules. Not here: dynamic-vs-dynamic response (they may
-// overlap), joints, continuous collision detection, Stay messages, sleeping.
+// Stand-in for Unity's physics scene (PhysX), run on Engine.PhysicsStep: integrates the rigidbodies, pushes dynamic
+// colliders out of static or kinematic solid ones (least-penetrated axis, no bounce, no friction) and sends
+// OnTriggerEnter/Exit and OnCollisionEnter/Exit by Unity's rules. Not here: dynamic-vs-dynamic response (such
+// bodies may overlap), joints, continuous collision detection, Stay messages, sleeping.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -25,51 +25,44 @@ namespace UnityEngine
 
     internal static class PhysicsWorld
     {
-        const float Margin = 0.01f;
+        const float Margin = 0.01f; // colliders this close count as touching, so a resting body keeps its contact
 
         sealed class Contact
         {
-            public Collider a, b;
-            public GameObject aGo, aBodyGo, bGo, bBodyGo;
+            public ColliderPair pair;
             public Rigidbody aBody, bBody;
             public bool trigger;
-            public Vector3 point, normal, relativeVelocity; // normal points from b to a, velocity is b's minus a's
+            public Vector3 point, normal, velocity; // normal from b to a; velocity is b's minus a's
         }
 
         static bool hooked;
-        static readonly List<Collider> colliders = new List<Collider>();
-        static readonly List<Rigidbody> bodies = new List<Rigidbody>();
+        internal static readonly List<Collider> colliders = new List<Collider>();
+        internal static readonly List<Rigidbody> bodies = new List<Rigidbody>();
         internal static readonly HashSet<ColliderPair> ignoredPairs = new HashSet<ColliderPair>();
         static readonly int[] layerIgnore = new int[32];
-        static Dictionary<ColliderPair, Contact> contacts = new Dictionary<ColliderPair, Contact>();
-        static Dictionary<ColliderPair, Contact> touching = new Dictionary<ColliderPair, Contact>();
+        static Dictionary<ColliderPair, Contact> contacts = new Dictionary<ColliderPair, Contact>(), touching = new Dictionary<ColliderPair, Contact>();
         static readonly List<Collider> live = new List<Collider>();
         static readonly List<ColliderPair> pairs = new List<ColliderPair>();
-        static readonly List<ColliderPair> pushes = new List<ColliderPair>();
-        static readonly List<(Rigidbody body, int depth, Vector3 position, Quaternion rotation, bool turned)> moves =
-            new List<(Rigidbody, int, Vector3, Quaternion, bool)>();
+        static readonly List<(float depth, ColliderPair pair)> pushes = new List<(float, ColliderPair)>();
+        static readonly List<(int depth, Rigidbody body, Vector3 position, Quaternion rotation)> moves = new List<(int, Rigidbody, Vector3, Quaternion)>();
 
         internal static void Hook()
         {
             if (hooked)
-            {
                 return;
-            }
             hooked = true;
             Engine.PhysicsStep += Step;
-            Engine.OnReset += Reset;
             Engine.SceneLoaded += scene => ignoredPairs.RemoveWhere(p => p.a == null || p.b == null);
-        }
-
-        static void Reset()
-        {
-            colliders.Clear();
-            bodies.Clear();
-            ignoredPairs.Clear();
-            Array.Clear(layerIgnore, 0, 32);
-            contacts.Clear();
-            LayerMask.ResetNames();
-            Physics.ResetGravity();
+            Engine.OnReset += () =>
+            {
+                colliders.Clear();
+                bodies.Clear();
+                ignoredPairs.Clear();
+                contacts.Clear();
+                Array.Clear(layerIgnore, 0, 32);
+                LayerMask.ResetNames();
+                Physics.gravity = Physics.DefaultGravity;
+            };
         }
 
         internal static void Add(Collider c)
@@ -84,22 +77,13 @@ namespace UnityEngine
             bodies.Add(rb);
         }
 
-        internal static void Remove(Collider c) => colliders.Remove(c);
-        internal static void Remove(Rigidbody rb) => bodies.Remove(rb);
-
-        internal static void SetLayerIgnore(int a, int b, bool ignore)
-        {
-            layerIgnore[a] = ignore ? layerIgnore[a] | (1 << b) : layerIgnore[a] & ~(1 << b);
-        }
-
-        internal static bool LayersIgnored(int a, int b) => (layerIgnore[a & 31] & (1 << (b & 31))) != 0;
+        internal static void IgnoreLayers(int a, int b, bool ignore) => layerIgnore[a] = ignore ? layerIgnore[a] | (1 << b) : layerIgnore[a] & ~(1 << b);
 
         static bool IsLive(Collider c) => c.enabled && !c.destroyed && c.gameObject.IsLive;
-
         static bool IsDynamic(Collider c) => c.body != null && !c.body.isKinematic;
 
-        // Enabled colliders of active objects on the mask's layers, with their shapes brought up to date.
-        internal static IEnumerable<Collider> QueryColliders(int layerMask)
+        // enabled colliders of active objects on the mask's layers, their shapes brought up to date
+        internal static IEnumerable<Collider> Query(int layerMask)
         {
             foreach (Collider c in colliders.ToArray())
             {
@@ -113,208 +97,134 @@ namespace UnityEngine
 
         static void Step(float dt)
         {
-            Integrate(dt);
-
-            live.Clear();
+            moves.Clear();
             foreach (Rigidbody rb in bodies)
             {
                 rb.parts.Clear();
+                rb.stepVelocity = rb.velocity;
+                if (rb.isKinematic || !rb.gameObject.IsLive)
+                {
+                    rb.ClearForces();
+                    continue;
+                }
+                rb.Integrate(dt, out Vector3 p, out Quaternion q);
+                int depth = 0;
+                for (Transform t = rb.transform.parent; t != null; t = t.parent)
+                    depth++;
+                moves.Add((depth, rb, p, q));
             }
+            moves.Sort((x, y) => x.depth.CompareTo(y.depth)); // parents first: a dynamic child ends where it should
+            foreach (var m in moves)
+            {
+                m.body.transform.position = m.position;
+                if (m.body.angularVelocity != Vector3.zero)
+                    m.body.transform.rotation = m.rotation;
+            }
+
+            live.Clear();
             foreach (Collider c in colliders)
             {
-                if (IsLive(c))
-                {
-                    c.body = c.FindBody();
-                    c.body?.parts.Add(c);
-                    c.UpdateShape();
-                    live.Add(c);
-                }
+                if (!IsLive(c))
+                    continue;
+                c.body = c.attachedRigidbody;
+                c.body?.parts.Add(c);
+                c.UpdateShape();
+                live.Add(c);
             }
             FindPairs();
             Resolve();
             SendMessages();
         }
 
-        static void Integrate(float dt)
-        {
-            moves.Clear();
-            foreach (Rigidbody rb in bodies)
-            {
-                if (rb.destroyed || !rb.gameObject.IsLive)
-                {
-                    continue;
-                }
-                if (rb.isKinematic)
-                {
-                    rb.ClearForces();
-                    rb.stepVelocity = rb.velocity;
-                    continue;
-                }
-                rb.Integrate(dt, Physics.gravity, out Vector3 p, out Quaternion q);
-                int depth = 0;
-                for (Transform t = rb.transform.parent; t != null; t = t.parent)
-                {
-                    depth++;
-                }
-                moves.Add((rb, depth, p, q, rb.angularVelocity != Vector3.zero));
-            }
-            // parents first, so that a dynamic child ends where it should in world space
-            moves.Sort((x, y) => x.depth.CompareTo(y.depth));
-            foreach (var m in moves)
-            {
-                m.body.transform.position = m.position;
-                if (m.turned)
-                {
-                    m.body.transform.rotation = m.rotation;
-                }
-            }
-        }
-
-        // Sweep along x for pairs whose bounds touch and that may interact by Unity's rules.
+        // sweep along x for pairs whose bounds touch and that may interact by Unity's rules
         static void FindPairs()
         {
             pairs.Clear();
-            live.Sort((x, y) => (x.wc.x - x.wh.x).CompareTo(y.wc.x - y.wh.x));
-            for (int i = 0; i < live.Count; i++)
-            {
-                live[i].stepIndex = i;
-            }
+            live.Sort((x, y) => x.Min.x.CompareTo(y.Min.x));
             for (int i = 0; i < live.Count; i++)
             {
                 Collider a = live[i];
                 Vector3 aMin = a.Min, aMax = a.Max;
-                for (int j = i + 1; j < live.Count; j++)
+                for (int j = i + 1; j < live.Count && live[j].Min.x <= aMax.x + Margin; j++)
                 {
                     Collider b = live[j];
                     Vector3 bMin = b.Min, bMax = b.Max;
-                    if (bMin.x > aMax.x + Margin)
-                    {
-                        break;
-                    }
                     if (bMin.y > aMax.y + Margin || aMin.y > bMax.y + Margin || bMin.z > aMax.z + Margin || aMin.z > bMax.z + Margin)
-                    {
                         continue;
-                    }
-                    if (Interacts(a, b))
-                    {
+                    if (ReferenceEquals(a.body, b.body))
+                        continue; // one rigidbody's own colliders, or two static ones
+                    if (!a.isTrigger && !b.isTrigger && !IsDynamic(a) && !IsDynamic(b))
+                        continue;
+                    if ((layerIgnore[a.gameObject.layer] & (1 << b.gameObject.layer)) != 0)
+                        continue;
+                    if (ignoredPairs.Count == 0 || !ignoredPairs.Contains(new ColliderPair(a, b)))
                         pairs.Add(new ColliderPair(a, b));
-                    }
                 }
             }
         }
 
-        static bool Interacts(Collider a, Collider b)
-        {
-            if (ReferenceEquals(a.body, b.body))
-            {
-                return false; // the same rigidbody, or both static
-            }
-            if (!a.isTrigger && !b.isTrigger && !IsDynamic(a) && !IsDynamic(b))
-            {
-                return false;
-            }
-            if (LayersIgnored(a.gameObject.layer, b.gameObject.layer))
-            {
-                return false;
-            }
-            return ignoredPairs.Count == 0 || !ignoredPairs.Contains(new ColliderPair(a, b));
-        }
-
-        // Each dynamic solid collider leaves the static/kinematic solid ones it overlaps, deepest first
-        // (so that a body sliding over level seams is lifted, not stopped).
+        // a dynamic solid collider leaves the immovable solid ones it is in, deepest first (a body sliding over
+        // level seams is then lifted by the floor it is on before the next floor could stop it)
         static void Resolve()
         {
             pushes.Clear();
             foreach (ColliderPair p in pairs)
             {
-                if (!p.a.isTrigger && !p.b.isTrigger && IsDynamic(p.a) != IsDynamic(p.b))
-                {
-                    pushes.Add(IsDynamic(p.a) ? p : new ColliderPair(p.b, p.a));
-                }
+                if (p.a.isTrigger || p.b.isTrigger || IsDynamic(p.a) == IsDynamic(p.b))
+                    continue;
+                ColliderPair q = IsDynamic(p.a) ? p : new ColliderPair(p.b, p.a);
+                Penetration(q.a, q.b, Frozen(q.a.body), out Vector3 n, out float depth);
+                if (depth > 0f)
+                    pushes.Add((depth, q));
             }
-            pushes.Sort((x, y) => x.a.stepIndex.CompareTo(y.a.stepIndex));
-            for (int start = 0, end; start < pushes.Count; start = end)
+            pushes.Sort((x, y) => y.depth.CompareTo(x.depth));
+            foreach (var (_, p) in pushes)
             {
-                Collider d = pushes[start].a;
-                for (end = start + 1; end < pushes.Count && ReferenceEquals(pushes[end].a, d); end++)
-                {
-                }
-                Rigidbody rb = d.body;
-                int frozen = ((int)rb.constraints >> 1) & 7;
-                for (int pass = 0; pass < 4; pass++)
-                {
-                    float deepest = 0f;
-                    Vector3 normal = Vector3.zero;
-                    for (int i = start; i < end; i++)
-                    {
-                        Penetration(d, pushes[i].b, frozen, out Vector3 n, out float depth);
-                        if (depth > deepest)
-                        {
-                            deepest = depth;
-                            normal = n;
-                        }
-                    }
-                    if (deepest <= 0f)
-                    {
-                        break;
-                    }
-                    Vector3 delta = Rigidbody.Freeze(normal * deepest, frozen);
-                    rb.transform.position += delta;
-                    foreach (Collider c in rb.parts)
-                    {
-                        c.wc += delta;
-                    }
-                    float into = Vector3.Dot(rb.velocity, normal);
-                    if (into < 0f)
-                    {
-                        rb.velocity = Rigidbody.Freeze(rb.velocity - normal * into, frozen);
-                    }
-                }
+                Rigidbody rb = p.a.body;
+                int frozen = Frozen(rb);
+                Penetration(p.a, p.b, frozen, out Vector3 n, out float depth);
+                if (depth <= 0f)
+                    continue;
+                Vector3 delta = Rigidbody.Freeze(n * depth, frozen);
+                rb.transform.position += delta;
+                foreach (Collider c in rb.parts)
+                    c.wc += delta;
+                float into = Vector3.Dot(rb.velocity, n);
+                if (into < 0f)
+                    rb.velocity = Rigidbody.Freeze(rb.velocity - n * into, frozen);
             }
         }
 
-        // How deep a is in b (negative: the gap) and the direction that takes a out of b.
-        // Axes set in frozen (x 1, y 2, z 4) are not chosen to push along, unless all are.
-        internal static void Penetration(Collider a, Collider b, int frozen, out Vector3 n, out float depth)
+        static int Frozen(Rigidbody rb) => ((int)rb.constraints >> 1) & 7;
+
+        // how deep a is in b (negative: the gap) and the way out of b for a; frozen axes (x 1, y 2, z 4) are not
+        // chosen to push along unless all are
+        static void Penetration(Collider a, Collider b, int frozen, out Vector3 n, out float depth)
         {
             if (a.IsSphere && b.IsSphere)
             {
-                Vector3 d = a.wc - b.wc;
-                float m = d.magnitude;
-                n = m > 1e-6f ? d / m : Vector3.up;
+                float m = (a.wc - b.wc).magnitude;
+                n = m > 1e-6f ? (a.wc - b.wc) / m : Vector3.up;
                 depth = a.wr + b.wr - m;
                 return;
             }
             if (a.IsSphere || b.IsSphere)
             {
-                Collider sphere = a.IsSphere ? a : b, box = a.IsSphere ? b : a;
-                Vector3 d = sphere.wc - box.ClosestPoint(sphere.wc);
+                Collider sphere = a.IsSphere ? a : b;
+                Vector3 d = sphere.wc - (a.IsSphere ? b : a).ClosestPoint(sphere.wc);
                 float m = d.magnitude;
                 if (m > 1e-6f)
                 {
-                    n = d / m;
+                    n = a.IsSphere ? d / m : -d / m;
                     depth = sphere.wr - m;
+                    return;
                 }
-                else
-                {
-                    Boxes(sphere.wc, sphere.wh, box.wc, box.wh, frozen, out n, out depth);
-                }
-                if (b.IsSphere)
-                {
-                    n = -n;
-                }
-                return;
-            }
-            Boxes(a.wc, a.wh, b.wc, b.wh, frozen, out n, out depth);
-        }
-
-        static void Boxes(Vector3 ac, Vector3 ah, Vector3 bc, Vector3 bh, int frozen, out Vector3 n, out float depth)
-        {
+            } // else as boxes (a sphere whose centre is inside a box: its bounds)
             int axis = 0, free = -1;
             float least = float.MaxValue, leastFree = float.MaxValue;
             for (int i = 0; i < 3; i++)
             {
-                float o = Mathf.Min(ac[i] + ah[i], bc[i] + bh[i]) - Mathf.Max(ac[i] - ah[i], bc[i] - bh[i]);
+                float o = Mathf.Min(a.wc[i] + a.wh[i], b.wc[i] + b.wh[i]) - Mathf.Max(a.wc[i] - a.wh[i], b.wc[i] - b.wh[i]);
                 if (o < least)
                 {
                     least = o;
@@ -332,7 +242,7 @@ namespace UnityEngine
                 least = leastFree;
             }
             n = Vector3.zero;
-            n[axis] = ac[axis] >= bc[axis] ? 1f : -1f;
+            n[axis] = a.wc[axis] >= b.wc[axis] ? 1f : -1f;
             depth = least;
         }
 
@@ -342,84 +252,53 @@ namespace UnityEngine
             foreach (ColliderPair p in pairs)
             {
                 Penetration(p.a, p.b, 0, out Vector3 n, out float depth);
-                if (depth <= -Margin)
-                {
-                    continue;
-                }
                 bool trigger = p.a.isTrigger || p.b.isTrigger;
-                if (contacts.TryGetValue(p, out Contact old) && old.trigger == trigger)
-                {
-                    touching[p] = old;
+                if (depth <= -Margin)
                     continue;
-                }
-                Rigidbody ab = p.a.body, bb = p.b.body;
-                touching[p] = new Contact
-                {
-                    a = p.a, b = p.b, aBody = ab, bBody = bb, trigger = trigger,
-                    aGo = p.a.gameObject, bGo = p.b.gameObject, aBodyGo = ab != null ? ab.gameObject : null, bBodyGo = bb != null ? bb.gameObject : null,
-                    normal = n, point = p.b.ClosestPoint(p.a.wc),
-                    relativeVelocity = (bb != null ? bb.stepVelocity : Vector3.zero) - (ab != null ? ab.stepVelocity : Vector3.zero)
-                };
+                if (contacts.TryGetValue(p, out Contact old) && old.trigger == trigger)
+                    touching[p] = old;
+                else
+                    touching[p] = new Contact { pair = p, aBody = p.a.body, bBody = p.b.body, trigger = trigger, normal = n, point = p.b.ClosestPoint(p.a.wc),
+                        velocity = (p.b.body != null ? p.b.body.stepVelocity : Vector3.zero) - (p.a.body != null ? p.a.body.stepVelocity : Vector3.zero) };
             }
-            var ended = new List<Contact>();
-            var started = new List<Contact>();
-            foreach (var entry in contacts)
+            var before = contacts;
+            (contacts, touching) = (touching, contacts);
+            foreach (Contact c in before.Values)
             {
-                if (!touching.TryGetValue(entry.Key, out Contact now) || now != entry.Value)
-                {
-                    ended.Add(entry.Value);
-                }
+                if (!contacts.TryGetValue(c.pair, out Contact now) || now != c)
+                    Send(c, false);
             }
-            foreach (var entry in touching)
+            foreach (Contact c in contacts.Values)
             {
-                if (!contacts.TryGetValue(entry.Key, out Contact before) || before != entry.Value)
-                {
-                    started.Add(entry.Value);
-                }
-            }
-            var swap = contacts;
-            contacts = touching;
-            touching = swap;
-            foreach (Contact c in ended)
-            {
-                Send(c, false);
-            }
-            foreach (Contact c in started)
-            {
-                Send(c, true);
+                if (!before.TryGetValue(c.pair, out Contact was) || was != c)
+                    Send(c, true);
             }
         }
 
+        // to each side's object and, if another, its rigidbody's object
         static void Send(Contact c, bool enter)
         {
             string message = (c.trigger ? "OnTrigger" : "OnCollision") + (enter ? "Enter" : "Exit");
-            Vector3 v = c.relativeVelocity;
-            if (!enter)
-            {
-                v = (c.bBody != null && !c.bBody.destroyed ? c.bBody.velocity : Vector3.zero) - (c.aBody != null && !c.aBody.destroyed ? c.aBody.velocity : Vector3.zero);
-            }
-            object toA = c.trigger ? c.b : (object)MakeCollision(c.a, c.b, c.bBody, c.bBodyGo ?? c.bGo, v, c.point, c.normal, enter);
-            object toB = c.trigger ? c.a : (object)MakeCollision(c.b, c.a, c.aBody, c.aBodyGo ?? c.aGo, -v, c.point, -c.normal, enter);
-            Deliver(c.aGo, c.aBodyGo, message, toA);
-            Deliver(c.bGo, c.bBodyGo, message, toB);
+            Collider a = c.pair.a, b = c.pair.b;
+            Deliver(a.gameObject, c.aBody, message, c.trigger ? b : MakeCollision(b, c.bBody, c.velocity, c.point, c.normal, enter));
+            Deliver(b.gameObject, c.bBody, message, c.trigger ? a : MakeCollision(a, c.aBody, -c.velocity, c.point, -c.normal, enter));
         }
 
-        static Collision MakeCollision(Collider self, Collider other, Rigidbody otherBody, GameObject otherGo, Vector3 v, Vector3 point, Vector3 normal, bool enter)
+        static object MakeCollision(Collider other, Rigidbody otherBody, Vector3 velocity, Vector3 point, Vector3 normal, bool enter)
         {
-            var contact = new ContactPoint(point, normal, self, other);
-            return new Collision(other, otherBody, otherGo, v, enter ? new[] { contact } : new ContactPoint[0]);
+            return new Collision
+            {
+                collider = other, rigidbody = otherBody, gameObject = otherBody != null ? otherBody.gameObject : other.gameObject, relativeVelocity = velocity,
+                contacts = enter ? new[] { new ContactPoint { point = point, normal = normal, otherCollider = other } } : new ContactPoint[0]
+            };
         }
 
-        static void Deliver(GameObject go, GameObject bodyGo, string message, object arg)
+        static void Deliver(GameObject go, Rigidbody body, string message, object arg)
         {
-            if (go != null && go.IsLive)
-            {
+            if (go.IsLive)
                 go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
-            }
-            if (bodyGo != null && !ReferenceEquals(bodyGo, go) && bodyGo.IsLive)
-            {
-                bodyGo.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
-            }
+            if (body != null && !ReferenceEquals(body.gameObject, go) && body.gameObject.IsLive)
+                body.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
         }
     }
 }
