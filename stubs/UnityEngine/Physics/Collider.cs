@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Collider, BoxCollider and SphereCollider: world shapes for PhysicsWorld and the queries.
 // A box is the axis-aligned box enclosing it in world space (exact for rotations by multiples of 90 degrees); a
-// sphere's radius is scaled by the largest axis of lossyScale. No capsule or mesh colliders, materials or friction.
+// sphere's radius is scaled by the largest axis of lossyScale. No capsule or mesh colliders, no physic materials.
 using System;
 
 namespace UnityEngine

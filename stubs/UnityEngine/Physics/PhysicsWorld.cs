@@ -1,5 +1,5 @@
 // Stand-in for Unity's physics scene (PhysX), run on Engine.PhysicsStep: integrates the rigidbodies, pushes dynamic
-// colliders out of static or kinematic solid ones (least-penetrated axis, no bounce, no friction) and sends
+// colliders out of static or kinematic solid ones (least-penetrated axis, no bounce, simple friction) and sends
 // OnTriggerEnter/Exit and OnCollisionEnter/Exit by Unity's rules. Not here: dynamic-vs-dynamic response (such
 // bodies may overlap), joints, continuous collision detection, Stay messages, sleeping.
 using System;
@@ -26,6 +26,7 @@ namespace UnityEngine
     internal static class PhysicsWorld
     {
         const float Margin = 0.01f; // colliders this close count as touching, so a resting body keeps its contact
+        const float Friction = 0.6f;
 
         sealed class Contact
         {
@@ -191,7 +192,13 @@ namespace UnityEngine
                     c.wc += delta;
                 float into = Vector3.Dot(rb.velocity, n);
                 if (into < 0f)
-                    rb.velocity = Rigidbody.Freeze(rb.velocity - n * into, frozen);
+                {
+                    // the velocity into the surface goes; friction (Unity's default 0.6) takes from the sliding and spin
+                    Vector3 slide = rb.velocity - n * into;
+                    float keep = slide.magnitude > 1e-6f ? Mathf.Max(0f, 1f + Friction * into / slide.magnitude) : 0f;
+                    rb.velocity = Rigidbody.Freeze(slide * keep, frozen);
+                    rb.angularVelocity *= keep;
+                }
             }
         }
 
