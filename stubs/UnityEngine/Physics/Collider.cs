@@ -87,7 +87,7 @@ namespace UnityEngine
             return near;
         }
 
-        internal override void OnEngineAwake() => PhysicsWorld.Add(this);
+        internal override void OnEngineAwake() => PhysicsWorld.Add(PhysicsWorld.colliders, this);
         internal override void OnEngineDestroy() => PhysicsWorld.colliders.Remove(this);
     }
 

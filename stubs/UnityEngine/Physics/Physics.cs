@@ -1,8 +1,8 @@
 // Stand-in for UnityEngine.Physics, Ray, RaycastHit and LayerMask: gravity, the layer table, ignored collisions and the
 // queries OverlapSphere, RaycastAll and Linecast over enabled colliders of active objects (triggers included).
-// Host API: LayerMask.SetLayerName(layer, name) names a project layer, as Unity's Tags and Layers settings do;
-// Physics.IgnoreLayerCollision stands for the layer collision matrix. Engine.Reset restores both.
-// Not here: other queries, QueryTriggerInteraction, hits sorted by distance.
+// Host API: LayerMask.SetLayerName(layer, name) names a project layer, as Unity's Tags and Layers settings do
+// (Engine.Reset forgets them). Not here: the layer collision matrix (all layers collide), other queries,
+// QueryTriggerInteraction, hits sorted by distance.
 using System;
 using System.Collections.Generic;
 
@@ -95,12 +95,6 @@ namespace UnityEngine
                 PhysicsWorld.ignoredPairs.Add(new ColliderPair(collider1, collider2));
             else
                 PhysicsWorld.ignoredPairs.Remove(new ColliderPair(collider1, collider2));
-        }
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            PhysicsWorld.IgnoreLayers(layer1, layer2, ignore);
-            PhysicsWorld.IgnoreLayers(layer2, layer1, ignore);
         }
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)

@@ -19,7 +19,6 @@ namespace UnityEngine
         }
 
         public bool Equals(ColliderPair o) => (ReferenceEquals(a, o.a) && ReferenceEquals(b, o.b)) || (ReferenceEquals(a, o.b) && ReferenceEquals(b, o.a));
-        public override bool Equals(object o) => o is ColliderPair p && Equals(p);
         public override int GetHashCode() => RuntimeHelpers.GetHashCode(a) ^ RuntimeHelpers.GetHashCode(b);
     }
 
@@ -30,8 +29,7 @@ namespace UnityEngine
 
         sealed class Contact
         {
-            public ColliderPair pair;
-            public Rigidbody aBody, bBody;
+            public ColliderPair pair; // each collider's body stays as the last step saw it
             public bool trigger;
             public Vector3 point, normal, velocity; // normal from b to a; velocity is b's minus a's
         }
@@ -40,7 +38,6 @@ namespace UnityEngine
         internal static readonly List<Collider> colliders = new List<Collider>();
         internal static readonly List<Rigidbody> bodies = new List<Rigidbody>();
         internal static readonly HashSet<ColliderPair> ignoredPairs = new HashSet<ColliderPair>();
-        static readonly int[] layerIgnore = new int[32];
         static Dictionary<ColliderPair, Contact> contacts = new Dictionary<ColliderPair, Contact>(), touching = new Dictionary<ColliderPair, Contact>();
         static readonly List<Collider> live = new List<Collider>();
         static readonly List<ColliderPair> pairs = new List<ColliderPair>();
@@ -60,25 +57,16 @@ namespace UnityEngine
                 bodies.Clear();
                 ignoredPairs.Clear();
                 contacts.Clear();
-                Array.Clear(layerIgnore, 0, 32);
                 LayerMask.ResetNames();
                 Physics.gravity = Physics.DefaultGravity;
             };
         }
 
-        internal static void Add(Collider c)
+        internal static void Add<T>(List<T> list, T item)
         {
             Hook();
-            colliders.Add(c);
+            list.Add(item);
         }
-
-        internal static void Add(Rigidbody rb)
-        {
-            Hook();
-            bodies.Add(rb);
-        }
-
-        internal static void IgnoreLayers(int a, int b, bool ignore) => layerIgnore[a] = ignore ? layerIgnore[a] | (1 << b) : layerIgnore[a] & ~(1 << b);
 
         static bool IsLive(Collider c) => c.enabled && !c.destroyed && c.gameObject.IsLive;
         static bool IsDynamic(Collider c) => c.body != null && !c.body.isKinematic;
@@ -155,8 +143,6 @@ namespace UnityEngine
                     if (ReferenceEquals(a.body, b.body))
                         continue; // one rigidbody's own colliders, or two static ones
                     if (!a.isTrigger && !b.isTrigger && !IsDynamic(a) && !IsDynamic(b))
-                        continue;
-                    if ((layerIgnore[a.gameObject.layer] & (1 << b.gameObject.layer)) != 0)
                         continue;
                     if (ignoredPairs.Count == 0 || !ignoredPairs.Contains(new ColliderPair(a, b)))
                         pairs.Add(new ColliderPair(a, b));
@@ -265,7 +251,7 @@ namespace UnityEngine
                 if (contacts.TryGetValue(p, out Contact old) && old.trigger == trigger)
                     touching[p] = old;
                 else
-                    touching[p] = new Contact { pair = p, aBody = p.a.body, bBody = p.b.body, trigger = trigger, normal = n, point = p.b.ClosestPoint(p.a.wc),
+                    touching[p] = new Contact { pair = p, trigger = trigger, normal = n, point = p.b.ClosestPoint(p.a.wc),
                         velocity = (p.b.body != null ? p.b.body.stepVelocity : Vector3.zero) - (p.a.body != null ? p.a.body.stepVelocity : Vector3.zero) };
             }
             var before = contacts;
@@ -287,25 +273,25 @@ namespace UnityEngine
         {
             string message = (c.trigger ? "OnTrigger" : "OnCollision") + (enter ? "Enter" : "Exit");
             Collider a = c.pair.a, b = c.pair.b;
-            Deliver(a.gameObject, c.aBody, message, c.trigger ? b : MakeCollision(b, c.bBody, c.velocity, c.point, c.normal, enter));
-            Deliver(b.gameObject, c.bBody, message, c.trigger ? a : MakeCollision(a, c.aBody, -c.velocity, c.point, -c.normal, enter));
+            Deliver(a, message, c.trigger ? b : MakeCollision(b, c.velocity, c.point, c.normal, enter));
+            Deliver(b, message, c.trigger ? a : MakeCollision(a, -c.velocity, c.point, -c.normal, enter));
         }
 
-        static object MakeCollision(Collider other, Rigidbody otherBody, Vector3 velocity, Vector3 point, Vector3 normal, bool enter)
+        static object MakeCollision(Collider other, Vector3 velocity, Vector3 point, Vector3 normal, bool enter)
         {
             return new Collision
             {
-                collider = other, rigidbody = otherBody, gameObject = otherBody != null ? otherBody.gameObject : other.gameObject, relativeVelocity = velocity,
+                collider = other, rigidbody = other.body, gameObject = (other.body ?? (Component)other).gameObject, relativeVelocity = velocity,
                 contacts = enter ? new[] { new ContactPoint { point = point, normal = normal, otherCollider = other } } : new ContactPoint[0]
             };
         }
 
-        static void Deliver(GameObject go, Rigidbody body, string message, object arg)
+        static void Deliver(Collider c, string message, object arg)
         {
-            if (go.IsLive)
-                go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
-            if (body != null && !ReferenceEquals(body.gameObject, go) && body.gameObject.IsLive)
-                body.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+            if (c.gameObject.IsLive)
+                c.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+            if (c.body != null && !ReferenceEquals(c.body.gameObject, c.gameObject) && c.body.gameObject.IsLive)
+                c.body.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
         }
     }
 }

@@ -85,7 +85,7 @@ namespace UnityEngine
         // zeroes the components whose bit is set (x 1, y 2, z 4)
         internal static Vector3 Freeze(Vector3 v, int axes) => new Vector3((axes & 1) != 0 ? 0f : v.x, (axes & 2) != 0 ? 0f : v.y, (axes & 4) != 0 ? 0f : v.z);
 
-        internal override void OnEngineAwake() => PhysicsWorld.Add(this);
+        internal override void OnEngineAwake() => PhysicsWorld.Add(PhysicsWorld.bodies, this);
         internal override void OnEngineDestroy() => PhysicsWorld.bodies.Remove(this);
     }
 }
