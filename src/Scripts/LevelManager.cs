@@ -473,7 +473,7 @@ public class LevelManager : MonoBehaviourPunCallbacks
     roundEndTimer = 4.0f;
     Time.timeScale = 0.2f;
     Time.fixedDeltaTime = GameManager.defaultFixedDeltaTime * 0.2f;
-    gameConfig.roundVictorySoundPlayer.PlaySound();
+    gameConfig.roundVictorySoundPlayer.PlaySound(transform.position);
   }
 
   public void SwitchToAIMode()

@@ -45,7 +45,7 @@ public class MainMenuManager : MonoBehaviourPunCallbacks
     logoContainer.SetActive(true);
     menuOptionsContainer.SetActive(false);
     optionsMenu.gameObject.SetActive(false);
-    optionsMenu.SetupContext(OptionsMenuContext.MainMenu);
+    optionsMenu.SetupContext(OptionsMenuContext.InMainMenu);
     SpawnMenuCats();
     sceneResetTime = Time.time + 40.0f;
     Time.fixedDeltaTime = GameManager.defaultFixedDeltaTime;

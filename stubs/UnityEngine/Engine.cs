@@ -318,12 +318,15 @@ namespace UnityEngine
 
         static void Broadcast(string message)
         {
-            foreach (Component c in components.ToList())
+            // a behaviour enabled during this pass waits for the next frame
+            foreach (MonoBehaviour mb in components.OfType<MonoBehaviour>().Where(mb => IsRunning(mb) && HasMethod(mb, message)).ToList())
             {
-                if (c is MonoBehaviour mb && mb.started && mb.enabledFlag && !mb.destroyed && mb.gameObject.IsLive && HasMethod(mb, message))
+                if (IsRunning(mb))
                     Call(mb, message);
             }
         }
+
+        static bool IsRunning(MonoBehaviour mb) => mb.started && mb.enabledFlag && !mb.destroyed && mb.gameObject.IsLive;
 
         static void RunCoroutines()
         {

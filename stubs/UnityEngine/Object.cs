@@ -67,7 +67,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || f.IsInitOnly)
+                    if (f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly)
                         continue;
                     if (IsEngineType(t) || ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && IsSerializable(f.FieldType)))
                         list.Add(f);

@@ -366,7 +366,7 @@ public class GameManager : MonoBehaviour
     }
 
 
-    public void AssignRandomCatsToPlayers(bool alsoAssignStartingCats)
+    public void AssignRandomCatsToPlayers(bool alsoAssignStartingCats = false)
     {
         // Make a list of indexes into the available cat prefabs
         List<int> availableCatIndexes = new List<int>();
