@@ -1,0 +1,251 @@
+// Stand-in for the Photon Cloud (name server, master and game servers), in-process: regions with their pings, rooms,
+// matchmaking, and the other players, who are only data acted by the host (the example's `remote` commands).
+// Answers reach the local client on the next frame (Engine.EarlyUpdate). Not here: lobbies, room lists, latency
+// beyond one frame, buffered RPCs or scene sync for late joiners, other clients running any game code.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ExitGames.Client.Photon;
+using Photon.Pun.UtilityScripts;
+using Photon.Realtime;
+using UnityEngine;
+
+namespace Photon.Pun
+{
+    public static class PhotonServer
+    {
+        internal const short GameClosed = 32764, GameFull = 32765, NoRandomMatchFound = 32760;
+
+        public static Dictionary<string, int> Regions = DefaultRegions();    // region token -> ping in ms
+        public static bool Available = true;                                 // false: connecting fails
+        static readonly List<Room> rooms = new List<Room>();
+        static List<Action> queue = new List<Action>();
+        static int createdRooms;
+
+        static PhotonServer()
+        {
+            Engine.EarlyUpdate += Deliver;
+            Engine.OnReset += Reset;
+        }
+
+        internal static void Init()
+        {
+        }
+
+        static Dictionary<string, int> DefaultRegions() => new Dictionary<string, int>
+        {
+            { "asia", 190 }, { "au", 260 }, { "cae", 95 }, { "eu", 30 }, { "in", 150 }, { "jp", 230 }, { "kr", 220 },
+            { "ru", 60 }, { "rue", 110 }, { "sa", 200 }, { "us", 90 }, { "usw", 140 }, { "za", 170 }
+        };
+
+        static void Reset()
+        {
+            rooms.Clear();
+            queue.Clear();
+            Regions = DefaultRegions();
+            Available = true;
+            createdRooms = 0;
+            PhotonNetwork.ResetState();
+            PhotonView.ResetIds();
+            PlayerNumbering.ResetState();
+        }
+
+        public static IReadOnlyList<Room> Rooms => rooms;
+
+        internal static void Post(Action action) => queue.Add(action);
+
+        static void Deliver()
+        {
+            List<Action> due = queue;
+            queue = new List<Action>();
+            foreach (Action action in due)
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
+        }
+
+        internal static RegionHandler RegionList()
+        {
+            RegionHandler handler = new RegionHandler();
+            foreach (var region in Regions.OrderBy(r => r.Key, StringComparer.Ordinal))
+                handler.EnabledRegions.Add(new Region { Code = region.Key, Ping = region.Value });
+            return handler;
+        }
+
+        internal static int Ping(string region)
+        {
+            int ping;
+            return region != null && Regions.TryGetValue(region, out ping) ? ping : 0;
+        }
+
+        // the fixed region, or else the best one (kept in BestRegionSummaryInPreferences)
+        internal static DisconnectCause Connect(string fixedRegion, out string region)
+        {
+            region = null;
+            if (!Available)
+                return DisconnectCause.ExceptionOnConnect;
+            if (!string.IsNullOrEmpty(fixedRegion))
+            {
+                region = fixedRegion;
+                return Regions.ContainsKey(region) ? DisconnectCause.None : DisconnectCause.InvalidRegion;
+            }
+            RegionHandler handler = RegionList();
+            if (handler.BestRegion == null)
+                return DisconnectCause.InvalidRegion;
+            PhotonNetwork.BestRegionSummaryInPreferences = handler.SummaryToCache;
+            region = handler.BestRegion.Code;
+            return DisconnectCause.None;
+        }
+
+        internal static Room FindRoom(string name) => rooms.FirstOrDefault(r => r.Name == name);
+
+        internal static Room FindRandomRoom()
+        {
+            short code;
+            return rooms.FirstOrDefault(r => Refusal(r, out code) == null);
+        }
+
+        internal static string Refusal(Room room, out short code)
+        {
+            code = 0;
+            if (!room.IsOpen)
+            {
+                code = GameClosed;
+                return "Game closed";
+            }
+            if (room.MaxPlayers > 0 && room.PlayerCount >= room.MaxPlayers)
+            {
+                code = GameFull;
+                return "Game full";
+            }
+            return null;
+        }
+
+        internal static Room CreateRoom(string name, RoomOptions options)
+        {
+            createdRooms++;
+            Room room = new Room(name ?? new Guid(createdRooms, 0, 0, new byte[8]).ToString(), options, false);
+            rooms.Add(room);
+            return room;
+        }
+
+        internal static void Leave(Room room, Player player)
+        {
+            room.Remove(player);
+            if (room.PlayerCount == 0)
+                rooms.Remove(room);
+        }
+
+        // ---- host-facing: the other players ----
+
+        public static Player FindRemote(string nickName) =>
+            rooms.SelectMany(r => r.players).FirstOrDefault(p => p != PhotonNetwork.LocalPlayer && p.NickName == nickName);
+
+        static Player Remote(string nickName)
+        {
+            Player player = FindRemote(nickName);
+            if (player == null)
+                Debug.Log("PhotonServer: no other player named " + nickName + " is in a room");
+            return player;
+        }
+
+        // joins the local client's room (or the named one, made if missing) with these properties and the lowest free
+        // player number, as its own PlayerNumbering would; null (and a log line) when it cannot
+        public static Player RemoteJoin(string nickName, Hashtable properties = null, string roomName = null, int maxPlayers = 4)
+        {
+            Room room = roomName != null ? FindRoom(roomName) : PhotonNetwork.CurrentRoom;
+            short code;
+            string refusal = FindRemote(nickName) != null ? "a player of that name is in a room"
+                : roomName == null && (room == null || room.offline) ? "the local client is in no online room"
+                : room != null ? Refusal(room, out code) : null;
+            if (refusal != null)
+            {
+                Debug.Log("PhotonServer: " + nickName + " could not join: " + refusal);
+                return null;
+            }
+            if (room == null)
+                room = CreateRoom(roomName, new RoomOptions { MaxPlayers = maxPlayers });
+            Player player = new Player { NickName = nickName };
+            if (properties != null)
+                PhotonNetwork.Apply(player.CustomProperties, new Hashtable(properties), null);
+            player.CustomProperties[PlayerNumbering.RoomPlayerIndexedProp] = PlayerNumbering.LowestFreeNumber(room);
+            room.Add(player);
+            PhotonNetwork.Deliver(room, () => PhotonNetwork.Callback(t => t.OnPlayerEnteredRoom(player)));
+            return player;
+        }
+
+        public static void RemoteSetProperties(string nickName, Hashtable properties)
+        {
+            Player player = Remote(nickName);
+            if (player == null)
+                return;
+            Hashtable changes = new Hashtable(properties);
+            PhotonNetwork.Apply(player.CustomProperties, changes, null);
+            PhotonNetwork.Deliver(player.room, () => PhotonNetwork.Callback(t => t.OnPlayerPropertiesUpdate(player, changes)));
+        }
+
+        // the remote player's PhotonNetwork.Instantiate: the object appears next frame; returns its (root) view id
+        public static int RemoteInstantiate(string nickName, string prefabName, Vector3 position, Quaternion rotation)
+        {
+            Player player = Remote(nickName);
+            GameObject prefab = Resources.Load<GameObject>(prefabName);
+            int count = prefab != null ? prefab.GetComponentsInChildren<PhotonView>(true).Length : 0;
+            if (player == null || count == 0)
+            {
+                Debug.Log("PhotonServer: " + nickName + " cannot instantiate " + prefabName);
+                return 0;
+            }
+            int[] viewIds = Enumerable.Range(0, count).Select(i => PhotonView.AllocateId(player.ActorNumber)).ToArray();
+            PhotonNetwork.Deliver(player.room, () => PhotonNetwork.Spawn(prefabName, position, rotation, player.ActorNumber, viewIds));
+            return viewIds[0];
+        }
+
+        // an RPC that the remote player sent to the local client (PhotonMessageInfo.Sender is that player)
+        public static void RemoteRpc(string nickName, int viewId, string methodName, params object[] args)
+        {
+            Player player = Remote(nickName);
+            if (player == null)
+                return;
+            double sent = PhotonNetwork.Time;
+            PhotonNetwork.Deliver(player.room, () =>
+            {
+                PhotonView view = PhotonView.Find(viewId);
+                if (view == null)
+                    Debug.LogWarning("Received RPC \"" + methodName + "\" for viewID " + viewId + " but this PhotonView does not exist!");
+                else
+                    view.Execute(methodName, args, new PhotonMessageInfo(player, sent, view));
+            });
+        }
+
+        // the master client passes on if it was the master; its objects are destroyed after OnPlayerLeftRoom
+        public static void RemoteLeave(string nickName)
+        {
+            Player player = Remote(nickName);
+            if (player == null)
+                return;
+            Room room = player.room;
+            Leave(room, player);
+            PhotonNetwork.Deliver(room, () =>
+            {
+                PhotonNetwork.Callback(t => t.OnPlayerLeftRoom(player));
+                foreach (PhotonView view in PhotonView.CreatedBy(player.ActorNumber))
+                    UnityEngine.Object.Destroy(view.gameObject);
+                PhotonView.ReleaseOwnedBy(player.ActorNumber);
+            });
+        }
+
+        // the connection to the local client breaks: OnDisconnected(ServerTimeout) next frame
+        public static void DropClient()
+        {
+            if (PhotonNetwork.IsOnline)
+                PhotonNetwork.Drop(DisconnectCause.ServerTimeout);
+        }
+    }
+}
