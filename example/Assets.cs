@@ -86,6 +86,7 @@ namespace Pounce.Example
             cat.body = body.Body(1f, 1f);
             body.Sphere(0.35f);
             cat.bodySurface = body.Add<Surface>(s => s.surfaceMaterialType = SurfaceMaterialType.Fabric);
+            body.Add<IgnoreCollider>(i => i.gameObjectToIgnore = root);
             cat.bodySprite = MakeSprite("BodySprite", body.transform, tag: Tags.PLAYER_COLOR_SPRITE);
             cat.bodySpriteFlippedOffset = new Vector3(-0.05f, 0f, 0f);
             MakeSprite("Shadow", cat.bodySprite.transform).gameObject.Add<ShadowTransform>();

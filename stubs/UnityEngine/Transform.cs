@@ -38,6 +38,7 @@ namespace UnityEngine
         }
 
         public int childCount => children.Count;
+        public bool IsChildOf(Transform other) => this == other || (parentTransform != null && parentTransform.IsChildOf(other));
         public Transform GetChild(int index) => children[index];
         public int GetSiblingIndex() => parentTransform != null ? parentTransform.children.IndexOf(this) : Engine.RootIndex(gameObject);
 
