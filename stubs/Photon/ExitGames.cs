@@ -1,5 +1,5 @@
 // Stand-in for ExitGames.Client.Photon (Photon's client library): Hashtable, EventData, SendOptions.
-// Not here: serialization, the wire protocol, peers, channels; SendOptions change nothing in delivery.
+// Not here: serialization, the protocol, peers; SendOptions change nothing.
 using System.Collections.Generic;
 
 namespace ExitGames.Client.Photon

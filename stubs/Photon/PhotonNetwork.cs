@@ -1,7 +1,6 @@
-// Stand-in for PUN 2's PhotonNetwork (and ServerSettings): offline mode, connecting to the in-process PhotonServer,
-// matchmaking, rooms, properties, Instantiate, RPCs, RaiseEvent, LoadLevel, time. Online answers come on a later
-// frame (PhotonServer's queue), offline ones at once. Not here: lobbies, room lists, reconnecting, the message queue
-// pause while a level loads, PhotonNetwork.Destroy, cleanup of our own objects when we leave a room.
+// Stand-in for PUN 2's PhotonNetwork: offline mode, connecting to the in-process PhotonServer, matchmaking, properties,
+// Instantiate, RPCs, RaiseEvent, LoadLevel, time; online answers come next frame. Not here: lobbies, Destroy, reconnects,
+// pausing messages during a level load, destroying our own objects on leaving a room (the next scene load does).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,11 +19,9 @@ namespace Photon.Pun
 
     public static class PhotonNetwork
     {
-        const string BestRegionPrefsKey = "PUNCloudBestRegion";
-
         static readonly List<MonoBehaviourPunCallbacks> targets = new List<MonoBehaviourPunCallbacks>();
         static bool offlineMode, connecting, connected, joining;
-        static int session;                 // counts connections; answers for an older one are dropped
+        static int session;     // counts connections; answers meant for an older one are dropped
         static string region;
         static Room room;
         static Player localPlayer = new Player();
@@ -39,14 +36,13 @@ namespace Photon.Pun
         internal static void ResetState()
         {
             targets.Clear();
-            offlineMode = connecting = connected = joining = false;
+            offlineMode = connecting = connected = joining = AutomaticallySyncScene = false;
             session++;
             region = null;
             room = null;
             localPlayer = new Player();
             client = new LoadBalancingClient();
             settings = new ServerSettings();
-            AutomaticallySyncScene = false;
         }
 
         public static bool AutomaticallySyncScene { get; set; }
@@ -57,20 +53,18 @@ namespace Photon.Pun
         public static bool InRoom => room != null;
         public static bool IsConnected => offlineMode || connected;
         public static bool IsMasterClient => offlineMode || (room != null && room.masterClientId == localPlayer.ActorNumber);
-        public static Player[] PlayerList => room != null ? room.SortedPlayers : new Player[0];
+        public static Player[] PlayerList => room != null ? room.players.OrderBy(p => p.ActorNumber).ToArray() : new Player[0];
         public static string CloudRegion => connected ? region : null;
         public static double Time => UnityEngine.Time.unscaledTime;
+        public static int GetPing() => connected ? PhotonServer.Ping(region) : 0;
+        internal static bool IsOnline => connected || connecting;
 
+        // kept in PlayerPrefs as PUN does: "best;ping;region;region;..."
         public static string BestRegionSummaryInPreferences
         {
-            get { return PlayerPrefs.GetString(BestRegionPrefsKey, ""); }
-            set { PlayerPrefs.SetString(BestRegionPrefsKey, value ?? ""); }
+            get { return PlayerPrefs.GetString("PUNCloudBestRegion", ""); }
+            set { PlayerPrefs.SetString("PUNCloudBestRegion", value ?? ""); }
         }
-
-        static string State => offlineMode ? (room != null ? "Joined (offline)" : "ConnectedToMasterServer (offline)")
-            : room != null ? "Joined" : joining ? "Joining" : connected ? "ConnectedToMasterServer" : connecting ? "Connecting" : "Disconnected";
-
-        public static int GetPing() => connected ? PhotonServer.Ping(region) : 0;
 
         public static bool OfflineMode
         {
@@ -79,36 +73,27 @@ namespace Photon.Pun
             {
                 if (value == offlineMode)
                     return;
-                if (value && (connected || connecting))
+                if (value && IsOnline)
                 {
                     Debug.LogError("Can't start OFFLINE mode while connected!");
                     return;
                 }
-                if (value)
-                {
-                    offlineMode = true;
-                    Callback(t => t.OnConnectedToMaster());
-                }
-                else
-                {
+                if (!value)
                     LeaveRoom();
-                    offlineMode = false;
-                }
+                offlineMode = value;
+                if (value)
+                    Callback(t => t.OnConnectedToMaster());
             }
         }
 
         public static bool ConnectUsingSettings()
         {
-            if (connected || connecting)
+            if (IsOnline)
             {
-                Debug.LogWarning("ConnectUsingSettings() failed. Can only connect while in state 'Disconnected'. Current state: " + State);
+                Debug.LogWarning("ConnectUsingSettings() failed. Can only connect while in state 'Disconnected'.");
                 return false;
             }
-            if (offlineMode)
-            {
-                OfflineMode = false;
-                Debug.LogWarning("ConnectUsingSettings() disabled the offline mode. No longer offline.");
-            }
+            OfflineMode = false;
             connecting = true;
             int current = ++session;
             string fixedRegion = settings.AppSettings.FixedRegion;
@@ -117,17 +102,12 @@ namespace Photon.Pun
                 if (current != session)
                     return;
                 connecting = false;
-                string chosen;
-                DisconnectCause cause = PhotonServer.Connect(fixedRegion, out chosen);
-                if (cause != DisconnectCause.None)
-                {
-                    session++;
+                DisconnectCause cause = PhotonServer.Connect(fixedRegion, out region);
+                connected = cause == DisconnectCause.None;
+                if (connected)
+                    Callback(t => t.OnConnectedToMaster());
+                else
                     Callback(t => t.OnDisconnected(cause));
-                    return;
-                }
-                connected = true;
-                region = chosen;
-                Callback(t => t.OnConnectedToMaster());
             });
             return true;
         }
@@ -136,17 +116,16 @@ namespace Photon.Pun
         {
             if (offlineMode)
             {
-                LeaveRoom();
-                offlineMode = false;
+                OfflineMode = false;
                 Callback(t => t.OnDisconnected(DisconnectCause.DisconnectByClientLogic));
             }
-            else if (connected || connecting)
+            else if (IsOnline)
             {
                 Drop(DisconnectCause.DisconnectByClientLogic);
             }
         }
 
-        // the connection ends now; OnDisconnected comes next frame
+        // the connection ends now (leaving the room); OnDisconnected comes next frame
         internal static void Drop(DisconnectCause cause)
         {
             LeaveRoom();
@@ -155,84 +134,27 @@ namespace Photon.Pun
             PhotonServer.Post(() => Callback(t => t.OnDisconnected(cause)));
         }
 
-        public static bool JoinRandomRoom()
-        {
-            if (offlineMode)
-                return EnterOfflineRoom("JoinRandomRoom", "offline room", null);
-            if (!CanMatchmake("JoinRandomRoom"))
-                return false;
-            Request(() =>
-            {
-                Room found = PhotonServer.FindRandomRoom();
-                if (found == null)
-                    Callback(t => t.OnJoinRandomFailed(PhotonServer.NoRandomMatchFound, "No match found"));
-                else
-                    Join(found, false);
-            });
-            return true;
-        }
+        public static bool JoinRandomRoom() => Matchmake("JoinRandomRoom", null, null, true, false);
 
-        public static bool CreateRoom(string roomName, RoomOptions roomOptions = null, TypedLobby typedLobby = null)
-        {
-            if (offlineMode)
-                return EnterOfflineRoom("CreateRoom", roomName ?? "offline room", roomOptions);
-            if (!CanMatchmake("CreateRoom"))
-                return false;
-            Request(() =>
-            {
-                if (roomName != null && PhotonServer.FindRoom(roomName) != null)
-                    Debug.LogWarning("CreateRoom failed: a game with the specified id already exists: " + roomName);
-                else
-                    Join(PhotonServer.CreateRoom(roomName, roomOptions), true);
-            });
-            return true;
-        }
+        public static bool CreateRoom(string roomName, RoomOptions roomOptions = null, TypedLobby typedLobby = null) =>
+            Matchmake("CreateRoom", roomName, roomOptions, false, true);
 
-        public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
-        {
-            if (offlineMode)
-                return EnterOfflineRoom("JoinOrCreateRoom", roomName, roomOptions);
-            if (!CanMatchmake("JoinOrCreateRoom"))
-                return false;
-            Request(() =>
-            {
-                Room found = PhotonServer.FindRoom(roomName);
-                short code = 0;
-                string refusal = found != null ? PhotonServer.Refusal(found, out code) : null;
-                if (found == null)
-                    Join(PhotonServer.CreateRoom(roomName, roomOptions), true);
-                else if (refusal != null)
-                    Callback(t => t.OnJoinRoomFailed(code, refusal));
-                else
-                    Join(found, false);
-            });
-            return true;
-        }
+        public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) =>
+            Matchmake("JoinOrCreateRoom", roomName, roomOptions, true, true);
 
-        static bool EnterOfflineRoom(string operation, string roomName, RoomOptions roomOptions)
+        static bool Matchmake(string operation, string roomName, RoomOptions options, bool join, bool create)
         {
-            if (room != null)
+            if (offlineMode ? room != null : !connected || room != null || joining)
             {
-                Debug.LogError(operation + " failed. In offline mode you still have to leave a room to enter another.");
+                Debug.LogError(operation + " failed. " + (offlineMode ? "In offline mode you still have to leave a room to enter another."
+                    : "Client is not on the master server or not ready to call operations."));
                 return false;
             }
-            room = new Room(roomName, roomOptions, true);
-            room.Add(localPlayer);
-            Callback(t => t.OnCreatedRoom());
-            Callback(t => t.OnJoinedRoom());
-            return true;
-        }
-
-        static bool CanMatchmake(string operation)
-        {
-            if (connected && room == null && !joining)
+            if (offlineMode)
+            {
+                Enter(new Room(roomName ?? "offline room", options, true), true);
                 return true;
-            Debug.LogError(operation + " failed. Client is not on Master Server or not yet ready to call operations. Current state: " + State);
-            return false;
-        }
-
-        static void Request(Action answer)
-        {
+            }
             int current = session;
             joining = true;
             PhotonServer.Post(() =>
@@ -240,11 +162,24 @@ namespace Photon.Pun
                 if (current != session)
                     return;
                 joining = false;
-                answer();
+                Room found = !join ? null : roomName == null ? PhotonServer.FindRandomRoom() : PhotonServer.FindRoom(roomName);
+                short code = 0;
+                string refusal = found != null ? PhotonServer.Refusal(found, out code) : null;
+                if (found == null && !create)
+                    Callback(t => t.OnJoinRandomFailed(PhotonServer.NoRandomMatchFound, "No match found"));
+                else if (refusal != null)
+                    Callback(t => t.OnJoinRoomFailed(code, refusal));
+                else if (found != null)
+                    Enter(found, false);
+                else if (roomName != null && PhotonServer.FindRoom(roomName) != null)
+                    Debug.LogWarning("CreateRoom failed: a game with the id " + roomName + " already exists.");
+                else
+                    Enter(PhotonServer.CreateRoom(roomName, options), true);
             });
+            return true;
         }
 
-        static void Join(Room joined, bool created)
+        static void Enter(Room joined, bool created)
         {
             joined.Add(localPlayer);
             room = joined;
@@ -257,43 +192,30 @@ namespace Photon.Pun
         {
             if (room == null)
                 return;
-            Room left = room;
+            PhotonServer.Leave(room, localPlayer);
             room = null;
-            if (left.offline)
-                left.Remove(localPlayer);
-            else
-                PhotonServer.Leave(left, localPlayer);
             localPlayer.ActorNumber = -1;
             localPlayer.CustomProperties.Remove(PlayerNumbering.RoomPlayerIndexedProp);
         }
 
-        public static void LoadLevel(string levelName)
-        {
-            SceneManager.LoadScene(levelName);
-        }
+        // the other players (only data here) would follow through AutomaticallySyncScene
+        public static void LoadLevel(string levelName) => SceneManager.LoadScene(levelName);
 
         public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group = 0, object[] data = null)
         {
-            if (room == null)
-            {
-                Debug.LogError("Can not Instantiate before the client joined/created a room. State: " + State);
-                return null;
-            }
-            return Spawn(prefabName, position, rotation, localPlayer.ActorNumber, null);
+            if (room != null)
+                return Spawn(prefabName, position, rotation, localPlayer.ActorNumber, null);
+            Debug.LogError("Can not Instantiate before the client joined/created a room.");
+            return null;
         }
 
         // instantiates a Resources prefab inactive, gives its views their ids and owner, then activates it (as PUN's pool)
         internal static GameObject Spawn(string prefabName, Vector3 position, Quaternion rotation, int actorNr, int[] viewIds)
         {
             GameObject prefab = Resources.Load<GameObject>(prefabName);
-            if (prefab == null)
+            if (prefab == null || prefab.GetComponentsInChildren<PhotonView>(true).Length == 0)
             {
-                Debug.LogError("DefaultPool failed to load \"" + prefabName + "\". Make sure it's in a \"Resources\" folder.");
-                return null;
-            }
-            if (prefab.GetComponentsInChildren<PhotonView>(true).Length == 0)
-            {
-                Debug.LogError("PhotonNetwork.Instantiate() can only instantiate objects with a PhotonView component. This prefab does not have one: " + prefabName);
+                Debug.LogError("PhotonNetwork.Instantiate: no prefab with a PhotonView in Resources at \"" + prefabName + "\"");
                 return null;
             }
             bool wasActive = prefab.activeSelf;
@@ -302,7 +224,7 @@ namespace Photon.Pun
             prefab.SetActive(wasActive);
             PhotonView[] views = instance.GetComponentsInChildren<PhotonView>(true);
             for (int i = 0; i < views.Length; i++)
-                views[i].Register(viewIds != null && i < viewIds.Length ? viewIds[i] : PhotonView.AllocateId(actorNr), actorNr);
+                views[i].Register(viewIds != null ? viewIds[i] : PhotonView.AllocateId(actorNr), actorNr);
             instance.SetActive(wasActive);
             return instance;
         }
@@ -314,13 +236,10 @@ namespace Photon.Pun
                 Debug.LogWarning("RPCs can only be sent in rooms. Call of \"" + methodName + "\" gets executed locally only, if at all.");
                 return;
             }
-            bool toLocal = target == RpcTarget.All || target == RpcTarget.AllBuffered || target == RpcTarget.AllViaServer
-                || target == RpcTarget.AllBufferedViaServer || (target == RpcTarget.MasterClient && IsMasterClient);
-            if (!toLocal)
+            if (target == RpcTarget.Others)
                 return;
             PhotonMessageInfo info = new PhotonMessageInfo(localPlayer, Time, view);
-            bool viaServer = target == RpcTarget.AllViaServer || target == RpcTarget.AllBufferedViaServer;
-            if (viaServer && !room.offline)
+            if (target == RpcTarget.AllViaServer && !room.offline)
                 Deliver(room, () => view.Execute(methodName, args, info));
             else
                 view.Execute(methodName, args, info);
@@ -334,39 +253,35 @@ namespace Photon.Pun
                 return false;
             }
             ReceiverGroup receivers = raiseEventOptions != null ? raiseEventOptions.Receivers : ReceiverGroup.Others;
-            if (receivers == ReceiverGroup.All || (receivers == ReceiverGroup.MasterClient && IsMasterClient))
-            {
-                EventData data = new EventData { Code = eventCode, CustomData = eventContent, Sender = localPlayer.ActorNumber };
-                if (room.offline)
-                    client.Receive(data);
-                else
-                    Deliver(room, () => client.Receive(data));
-            }
+            if (receivers == ReceiverGroup.Others || (receivers == ReceiverGroup.MasterClient && !IsMasterClient))
+                return true;
+            EventData data = new EventData { Code = eventCode, CustomData = eventContent, Sender = localPlayer.ActorNumber };
+            if (room.offline)
+                client.Receive(data);
+            else
+                Deliver(room, () => client.Receive(data));
             return true;
         }
 
         // offline (or outside a room) the properties change at once; online the server applies them next frame
         internal static bool SetProperties(Room owner, Player player, Hashtable properties, Hashtable expected)
         {
-            if (properties == null || properties.Count == 0)
+            if (properties == null || properties.Count == 0 || (owner == null && player == null))
                 return false;
             Hashtable changes = new Hashtable(properties);
+            Action apply = () =>
+            {
+                if (Apply(player != null ? player.CustomProperties : owner.CustomProperties, changes, expected) && player != null && owner != null && room == owner)
+                    Callback(t => t.OnPlayerPropertiesUpdate(player, changes));
+            };
             if (owner == null || owner.offline)
-            {
-                if (owner == null && player == null)
-                    return false;
-                if (Apply(player != null ? player.CustomProperties : owner.CustomProperties, changes, expected) && player != null && owner != null)
-                    Callback(t => t.OnPlayerPropertiesUpdate(player, changes));
-                return true;
-            }
-            Deliver(owner, () =>
-            {
-                if (Apply(player != null ? player.CustomProperties : owner.CustomProperties, changes, expected) && player != null && room == owner)
-                    Callback(t => t.OnPlayerPropertiesUpdate(player, changes));
-            }, true);
+                apply();
+            else
+                PhotonServer.Post(apply);
             return true;
         }
 
+        // merges changes (a null value removes the key) if every expected value matches
         internal static bool Apply(Hashtable target, Hashtable changes, Hashtable expected)
         {
             if (expected != null && expected.Any(e => !Equals(target[e.Key], e.Value)))
@@ -381,17 +296,12 @@ namespace Photon.Pun
             return true;
         }
 
-        // runs next frame if the local client is still in that room (always, for the server's own part)
-        internal static void Deliver(Room to, Action action, bool serverSide = false)
+        // runs next frame if the local client is still in that room
+        internal static void Deliver(Room to, Action action) => PhotonServer.Post(() =>
         {
-            PhotonServer.Post(() =>
-            {
-                if (serverSide || room == to)
-                    action();
-            });
-        }
-
-        internal static bool IsOnline => connected || connecting;
+            if (room == to)
+                action();
+        });
 
         internal static void AddCallbackTarget(MonoBehaviourPunCallbacks target)
         {

@@ -1,7 +1,6 @@
-// Stand-in for the Photon Cloud (name server, master and game servers), in-process: regions with their pings, rooms,
-// matchmaking, and the other players, who are only data acted by the host (the example's `remote` commands).
-// Answers reach the local client on the next frame (Engine.EarlyUpdate). Not here: lobbies, room lists, latency
-// beyond one frame, buffered RPCs or scene sync for late joiners, other clients running any game code.
+// Stand-in for the Photon Cloud (name, master and game servers), in-process: regions with pings, rooms, matchmaking,
+// and the other players, who are only data acted by the host (the example's `remote` commands). Answers reach the
+// local client next frame (Engine.EarlyUpdate). Not here: lobbies, latency beyond a frame, other clients' game code.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,8 +49,6 @@ namespace Photon.Pun
             PlayerNumbering.ResetState();
         }
 
-        public static IReadOnlyList<Room> Rooms => rooms;
-
         internal static void Post(Action action) => queue.Add(action);
 
         static void Deliver()
@@ -74,64 +71,39 @@ namespace Photon.Pun
         internal static RegionHandler RegionList()
         {
             RegionHandler handler = new RegionHandler();
-            foreach (var region in Regions.OrderBy(r => r.Key, StringComparer.Ordinal))
-                handler.EnabledRegions.Add(new Region { Code = region.Key, Ping = region.Value });
+            handler.EnabledRegions.AddRange(Regions.OrderBy(r => r.Key, StringComparer.Ordinal).Select(r => new Region { Code = r.Key, Ping = r.Value }));
             return handler;
         }
 
-        internal static int Ping(string region)
-        {
-            int ping;
-            return region != null && Regions.TryGetValue(region, out ping) ? ping : 0;
-        }
+        internal static int Ping(string region) => Regions.TryGetValue(region ?? "", out int ping) ? ping : 0;
 
         // the fixed region, or else the best one (kept in BestRegionSummaryInPreferences)
         internal static DisconnectCause Connect(string fixedRegion, out string region)
         {
-            region = null;
+            RegionHandler handler = RegionList();
+            region = string.IsNullOrEmpty(fixedRegion) ? handler.BestRegion?.Code : fixedRegion;
             if (!Available)
                 return DisconnectCause.ExceptionOnConnect;
-            if (!string.IsNullOrEmpty(fixedRegion))
-            {
-                region = fixedRegion;
-                return Regions.ContainsKey(region) ? DisconnectCause.None : DisconnectCause.InvalidRegion;
-            }
-            RegionHandler handler = RegionList();
-            if (handler.BestRegion == null)
+            if (region == null || !Regions.ContainsKey(region))
                 return DisconnectCause.InvalidRegion;
-            PhotonNetwork.BestRegionSummaryInPreferences = handler.SummaryToCache;
-            region = handler.BestRegion.Code;
+            if (string.IsNullOrEmpty(fixedRegion))
+                PhotonNetwork.BestRegionSummaryInPreferences = handler.SummaryToCache;
             return DisconnectCause.None;
         }
 
         internal static Room FindRoom(string name) => rooms.FirstOrDefault(r => r.Name == name);
-
-        internal static Room FindRandomRoom()
-        {
-            short code;
-            return rooms.FirstOrDefault(r => Refusal(r, out code) == null);
-        }
+        internal static Room FindRandomRoom() => rooms.FirstOrDefault(r => Refusal(r, out short code) == null);
 
         internal static string Refusal(Room room, out short code)
         {
-            code = 0;
-            if (!room.IsOpen)
-            {
-                code = GameClosed;
-                return "Game closed";
-            }
-            if (room.MaxPlayers > 0 && room.PlayerCount >= room.MaxPlayers)
-            {
-                code = GameFull;
-                return "Game full";
-            }
-            return null;
+            bool full = room.MaxPlayers > 0 && room.PlayerCount >= room.MaxPlayers;
+            code = !room.IsOpen ? GameClosed : full ? GameFull : (short)0;
+            return !room.IsOpen ? "Game closed" : full ? "Game full" : null;
         }
 
         internal static Room CreateRoom(string name, RoomOptions options)
         {
-            createdRooms++;
-            Room room = new Room(name ?? new Guid(createdRooms, 0, 0, new byte[8]).ToString(), options, false);
+            Room room = new Room(name ?? new Guid(++createdRooms, 0, 0, new byte[8]).ToString(), options, false);
             rooms.Add(room);
             return room;
         }
@@ -143,38 +115,35 @@ namespace Photon.Pun
                 rooms.Remove(room);
         }
 
-        // ---- host-facing: the other players ----
+        // ---- host-facing: the other players. Their actions change the server at once; the local client hears next frame.
 
         public static Player FindRemote(string nickName) =>
             rooms.SelectMany(r => r.players).FirstOrDefault(p => p != PhotonNetwork.LocalPlayer && p.NickName == nickName);
 
-        static Player Remote(string nickName)
+        static Player Remote(string nickName, string action)
         {
             Player player = FindRemote(nickName);
             if (player == null)
-                Debug.Log("PhotonServer: no other player named " + nickName + " is in a room");
+                Debug.Log("PhotonServer: " + nickName + " cannot " + action + ": in no room");
             return player;
         }
 
-        // joins the local client's room (or the named one, made if missing) with these properties and the lowest free
-        // player number, as its own PlayerNumbering would; null (and a log line) when it cannot
+        // joins the local client's online room (or the named one, made if missing) with these properties and the
+        // lowest free player number, as its own PlayerNumbering would take; null (and a log line) when refused
         public static Player RemoteJoin(string nickName, Hashtable properties = null, string roomName = null, int maxPlayers = 4)
         {
             Room room = roomName != null ? FindRoom(roomName) : PhotonNetwork.CurrentRoom;
-            short code;
-            string refusal = FindRemote(nickName) != null ? "a player of that name is in a room"
+            string refusal = FindRemote(nickName) != null ? "already in a room"
                 : roomName == null && (room == null || room.offline) ? "the local client is in no online room"
-                : room != null ? Refusal(room, out code) : null;
+                : room != null ? Refusal(room, out short code) : null;
             if (refusal != null)
             {
-                Debug.Log("PhotonServer: " + nickName + " could not join: " + refusal);
+                Debug.Log("PhotonServer: " + nickName + " cannot join: " + refusal);
                 return null;
             }
-            if (room == null)
-                room = CreateRoom(roomName, new RoomOptions { MaxPlayers = maxPlayers });
+            room = room ?? CreateRoom(roomName, new RoomOptions { MaxPlayers = maxPlayers });
             Player player = new Player { NickName = nickName };
-            if (properties != null)
-                PhotonNetwork.Apply(player.CustomProperties, new Hashtable(properties), null);
+            PhotonNetwork.Apply(player.CustomProperties, new Hashtable(properties ?? new Hashtable()), null);
             player.CustomProperties[PlayerNumbering.RoomPlayerIndexedProp] = PlayerNumbering.LowestFreeNumber(room);
             room.Add(player);
             PhotonNetwork.Deliver(room, () => PhotonNetwork.Callback(t => t.OnPlayerEnteredRoom(player)));
@@ -183,51 +152,45 @@ namespace Photon.Pun
 
         public static void RemoteSetProperties(string nickName, Hashtable properties)
         {
-            Player player = Remote(nickName);
-            if (player == null)
-                return;
+            Player player = Remote(nickName, "set properties");
             Hashtable changes = new Hashtable(properties);
-            PhotonNetwork.Apply(player.CustomProperties, changes, null);
-            PhotonNetwork.Deliver(player.room, () => PhotonNetwork.Callback(t => t.OnPlayerPropertiesUpdate(player, changes)));
+            if (player != null && PhotonNetwork.Apply(player.CustomProperties, changes, null))
+                PhotonNetwork.Deliver(player.room, () => PhotonNetwork.Callback(t => t.OnPlayerPropertiesUpdate(player, changes)));
         }
 
-        // the remote player's PhotonNetwork.Instantiate: the object appears next frame; returns its (root) view id
+        // its PhotonNetwork.Instantiate: owned by it, the object appears next frame; returns the (root) view id or 0
         public static int RemoteInstantiate(string nickName, string prefabName, Vector3 position, Quaternion rotation)
         {
-            Player player = Remote(nickName);
+            Player player = Remote(nickName, "instantiate");
             GameObject prefab = Resources.Load<GameObject>(prefabName);
             int count = prefab != null ? prefab.GetComponentsInChildren<PhotonView>(true).Length : 0;
             if (player == null || count == 0)
-            {
-                Debug.Log("PhotonServer: " + nickName + " cannot instantiate " + prefabName);
                 return 0;
-            }
             int[] viewIds = Enumerable.Range(0, count).Select(i => PhotonView.AllocateId(player.ActorNumber)).ToArray();
             PhotonNetwork.Deliver(player.room, () => PhotonNetwork.Spawn(prefabName, position, rotation, player.ActorNumber, viewIds));
             return viewIds[0];
         }
 
-        // an RPC that the remote player sent to the local client (PhotonMessageInfo.Sender is that player)
+        // an RPC it sent, run on the local copy of the view (PhotonMessageInfo.Sender is that player)
         public static void RemoteRpc(string nickName, int viewId, string methodName, params object[] args)
         {
-            Player player = Remote(nickName);
-            if (player == null)
-                return;
+            Player player = Remote(nickName, "send " + methodName);
             double sent = PhotonNetwork.Time;
-            PhotonNetwork.Deliver(player.room, () =>
-            {
-                PhotonView view = PhotonView.Find(viewId);
-                if (view == null)
-                    Debug.LogWarning("Received RPC \"" + methodName + "\" for viewID " + viewId + " but this PhotonView does not exist!");
-                else
-                    view.Execute(methodName, args, new PhotonMessageInfo(player, sent, view));
-            });
+            if (player != null)
+                PhotonNetwork.Deliver(player.room, () =>
+                {
+                    PhotonView view = PhotonView.Find(viewId);
+                    if (view == null)
+                        Debug.LogWarning("Received RPC \"" + methodName + "\" for viewID " + viewId + " but this PhotonView does not exist!");
+                    else
+                        view.Execute(methodName, args, new PhotonMessageInfo(player, sent, view));
+                });
         }
 
-        // the master client passes on if it was the master; its objects are destroyed after OnPlayerLeftRoom
+        // the master client passes on; its objects are destroyed after OnPlayerLeftRoom, what it owned goes to the room
         public static void RemoteLeave(string nickName)
         {
-            Player player = Remote(nickName);
+            Player player = Remote(nickName, "leave");
             if (player == null)
                 return;
             Room room = player.room;
@@ -235,9 +198,7 @@ namespace Photon.Pun
             PhotonNetwork.Deliver(room, () =>
             {
                 PhotonNetwork.Callback(t => t.OnPlayerLeftRoom(player));
-                foreach (PhotonView view in PhotonView.CreatedBy(player.ActorNumber))
-                    UnityEngine.Object.Destroy(view.gameObject);
-                PhotonView.ReleaseOwnedBy(player.ActorNumber);
+                PhotonView.ActorLeft(player.ActorNumber);
             });
         }
 

@@ -1,7 +1,7 @@
 // Stand-in for PUN 2's PhotonView, [PunRPC], RpcTarget, PhotonMessageInfo, IPunObservable, PhotonStream and
 // MonoBehaviourPunCallbacks: view ids, ownership, RPCs found by name and run on the local copy.
-// Not here: observed components are never serialized (no stream is sent), no buffered RPCs for late joiners,
-// no ownership options (TransferOwnership always takes effect), no RPC shortcuts or parameter serialization.
+// Not here: observed components are never serialized (no stream is sent), buffering for late joiners,
+// ownership options (TransferOwnership always takes effect), RpcTarget.MasterClient and the other targets.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,11 +22,8 @@ namespace Photon.Pun
     {
         All,
         Others,
-        MasterClient,
         AllBuffered,
-        OthersBuffered,
-        AllViaServer,
-        AllBufferedViaServer
+        AllViaServer
     }
 
     public struct PhotonMessageInfo
@@ -50,21 +47,17 @@ namespace Photon.Pun
 
     public class PhotonStream
     {
-        readonly List<object> data = new List<object>();
-        int readIndex;
+        readonly Queue<object> data = new Queue<object>();
 
-        public PhotonStream(bool write, object[] incomingData = null)
+        public PhotonStream(bool write)
         {
             IsWriting = write;
-            if (incomingData != null)
-                data.AddRange(incomingData);
         }
 
         public bool IsWriting { get; }
         public bool IsReading => !IsWriting;
-        public void SendNext(object obj) => data.Add(obj);
-        public object ReceiveNext() => data[readIndex++];
-        public object[] ToArray() => data.ToArray();
+        public void SendNext(object obj) => data.Enqueue(obj);
+        public object ReceiveNext() => data.Dequeue();
     }
 
     public class PhotonView : MonoBehaviour
@@ -74,7 +67,7 @@ namespace Photon.Pun
 
         [NonSerialized] int viewId;
         [NonSerialized] int ownerActorNr;
-        [NonSerialized] internal int creatorActorNr;
+        [NonSerialized] int creatorActorNr;
 
         static PhotonView()
         {
@@ -89,11 +82,7 @@ namespace Photon.Pun
             || (ownerActorNr != 0 && ownerActorNr == PhotonNetwork.LocalPlayer.ActorNumber)
             || (ownerActorNr == 0 && PhotonNetwork.IsMasterClient);
 
-        public static PhotonView Find(int viewId)
-        {
-            PhotonView view;
-            return views.TryGetValue(viewId, out view) && view != null ? view : null;
-        }
+        public static PhotonView Find(int viewId) => views.TryGetValue(viewId, out PhotonView view) && view != null ? view : null;
 
         public void TransferOwnership(int newOwnerId) => ownerActorNr = newOwnerId;
 
@@ -111,8 +100,7 @@ namespace Photon.Pun
 
         internal override void OnEngineDestroy()
         {
-            PhotonView registered;
-            if (views.TryGetValue(viewId, out registered) && registered == this)
+            if (views.TryGetValue(viewId, out PhotonView registered) && registered == this)
                 views.Remove(viewId);
         }
 
@@ -124,20 +112,22 @@ namespace Photon.Pun
             views[id] = this;
         }
 
-        internal static void ReleaseOwnedBy(int actorNr)
+        // a player left: the objects it made are destroyed, those it owned go back to the room
+        internal static void ActorLeft(int actorNr)
         {
-            foreach (PhotonView view in views.Values.Where(v => v != null && v.ownerActorNr == actorNr))
-                view.ownerActorNr = 0;
+            foreach (PhotonView view in views.Values.Where(v => v != null).ToList())
+            {
+                if (view.creatorActorNr == actorNr)
+                    Destroy(view.gameObject);
+                else if (view.ownerActorNr == actorNr)
+                    view.ownerActorNr = 0;
+            }
         }
-
-        internal static List<PhotonView> CreatedBy(int actorNr) =>
-            views.Values.Where(v => v != null && v.creatorActorNr == actorNr).ToList();
 
         // actorNr * 1000 + n, n counting up from the last one given and skipping ids in use
         internal static int AllocateId(int actorNr)
         {
-            int last;
-            lastIds.TryGetValue(actorNr, out last);
+            lastIds.TryGetValue(actorNr, out int last);
             for (int i = 1; i < 1000; i++)
             {
                 int n = (last + i - 1) % 999 + 1;
@@ -182,25 +172,16 @@ namespace Photon.Pun
                 }
             }
             if (!found)
-                Debug.LogError("PhotonView with ID " + viewId + " has no (non-static) method \"" + methodName + "\" marked with the [PunRPC](C#) property! Args: "
-                    + string.Join(", ", args.Select(a => a == null ? "null" : a.GetType().Name)));
+                Debug.LogError("PhotonView with ID " + viewId + " has no [PunRPC] method \"" + methodName + "\" that takes " + args.Length + " argument(s)");
         }
 
+        // the arguments, with the PhotonMessageInfo appended where the method declares it last; null if they don't fit
         static object[] Arguments(MethodInfo method, object[] args, PhotonMessageInfo info)
         {
             ParameterInfo[] parameters = method.GetParameters();
-            object[] call = args;
             if (parameters.Length == args.Length + 1 && parameters[args.Length].ParameterType == typeof(PhotonMessageInfo))
-                call = args.Concat(new object[] { info }).ToArray();
-            if (parameters.Length != call.Length)
-                return null;
-            for (int i = 0; i < call.Length; i++)
-            {
-                Type type = parameters[i].ParameterType;
-                if (call[i] == null ? type.IsValueType : !type.IsInstanceOfType(call[i]))
-                    return null;
-            }
-            return call;
+                return args.Concat(new object[] { info }).ToArray();
+            return parameters.Length == args.Length ? args : null;
         }
     }
 

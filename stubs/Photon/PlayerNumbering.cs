@@ -1,7 +1,6 @@
-// Stand-in for PUN 2's utility PlayerNumbering (Photon.Pun.UtilityScripts): a scene component that gives the local
-// player the lowest free number (0..) in its room, kept as the player property "pNr", and raises
-// OnPlayerNumberingChanged when the numbers in the room change (and when it starts inside a room); GetPlayerNumber().
-// Not here: SortedPlayers, dontDestroyOnLoad, renumbering on clashes (other players take their number on joining).
+// Stand-in for PUN 2's PlayerNumbering utility: gives the local player the lowest free number in its room (player
+// property "pNr") and raises OnPlayerNumberingChanged when numbers change or it starts in a room; GetPlayerNumber().
+// Not here: SortedPlayers, dontDestroyOnLoad, renumbering on clashes (other players take a number as they join).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -58,7 +57,7 @@ namespace Photon.Pun.UtilityScripts
                 local.CustomProperties[RoomPlayerIndexedProp] = number;
                 local.SetCustomProperties(new Hashtable { { RoomPlayerIndexedProp, number } });
             }
-            string now = string.Join(";", room.SortedPlayers.Select(p => p.ActorNumber + "=" + p.GetPlayerNumber()));
+            string now = string.Join(";", PhotonNetwork.PlayerList.Select(p => p.ActorNumber + "=" + p.GetPlayerNumber()));
             if (raise || now != numbering)
             {
                 numbering = now;

@@ -1,6 +1,5 @@
-// Stand-in for Photon Realtime (Photon.Realtime): Player, Room, RoomOptions, TypedLobby, DisconnectCause, the region
-// list, RaiseEventOptions and the LoadBalancingClient that PhotonNetwork.NetworkingClient is. Rooms and players are
-// the in-process PhotonServer's own objects. Not here: lobbies, room lists, expected users, web flags, authentication.
+// Stand-in for Photon Realtime: Player, Room (shared with the in-process PhotonServer), RoomOptions, TypedLobby,
+// DisconnectCause, regions, RaiseEventOptions, the LoadBalancingClient. Not here: lobbies, web flags, authentication.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,8 +49,6 @@ namespace Photon.Realtime
             return PhotonNetwork.SetProperties(this, null, propertiesToSet, expectedValues);
         }
 
-        internal Player[] SortedPlayers => players.OrderBy(p => p.ActorNumber).ToArray();
-
         internal void Add(Player player)
         {
             player.ActorNumber = nextActorNumber++;
@@ -69,8 +66,6 @@ namespace Photon.Realtime
             if (masterClientId == player.ActorNumber)
                 masterClientId = players.Count > 0 ? players.Min(p => p.ActorNumber) : 0;
         }
-
-        public override string ToString() => "Room: '" + Name + "' " + (IsOpen ? "open" : "closed") + " " + PlayerCount + "/" + MaxPlayers;
     }
 
     public class RoomOptions
@@ -97,8 +92,6 @@ namespace Photon.Realtime
     {
         public string Code;
         public int Ping;
-
-        public override string ToString() => Code + ":" + Ping;
     }
 
     public class RegionHandler
