@@ -51,7 +51,7 @@ namespace Photon.Pun
         public static Player LocalPlayer => localPlayer;
         public static Room CurrentRoom => room;
         public static bool InRoom => room != null;
-        public static bool IsConnected => offlineMode || connected;
+        public static bool IsConnected => offlineMode || IsOnline;     // true while connecting too, as PUN's
         public static bool IsMasterClient => offlineMode || (room != null && room.masterClientId == localPlayer.ActorNumber);
         public static Player[] PlayerList => room != null ? room.players.OrderBy(p => p.ActorNumber).ToArray() : new Player[0];
         public static string CloudRegion => connected ? region : null;
