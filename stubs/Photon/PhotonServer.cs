@@ -143,7 +143,8 @@ namespace Photon.Pun
             }
             room = room ?? CreateRoom(roomName, new RoomOptions { MaxPlayers = maxPlayers });
             Player player = new Player { NickName = nickName };
-            PhotonNetwork.Apply(player.CustomProperties, new Hashtable(properties ?? new Hashtable()), null);
+            if (properties != null)
+                PhotonNetwork.Apply(player.CustomProperties, new Hashtable(properties), null);
             player.CustomProperties[PlayerNumbering.RoomPlayerIndexedProp] = PlayerNumbering.LowestFreeNumber(room);
             room.Add(player);
             PhotonNetwork.Deliver(room, () => PhotonNetwork.Callback(t => t.OnPlayerEnteredRoom(player)));
@@ -164,6 +165,8 @@ namespace Photon.Pun
             Player player = Remote(nickName, "instantiate");
             GameObject prefab = Resources.Load<GameObject>(prefabName);
             int count = prefab != null ? prefab.GetComponentsInChildren<PhotonView>(true).Length : 0;
+            if (player != null && count == 0)
+                Debug.LogError("PhotonNetwork.Instantiate: no prefab with a PhotonView in Resources at \"" + prefabName + "\"");
             if (player == null || count == 0)
                 return 0;
             int[] viewIds = Enumerable.Range(0, count).Select(i => PhotonView.AllocateId(player.ActorNumber)).ToArray();

@@ -71,12 +71,7 @@ namespace Photon.Pun.UtilityScripts
         public static int GetPlayerNumber(this Player player)
         {
             object number = player != null ? player.CustomProperties[PlayerNumbering.RoomPlayerIndexedProp] : null;
-            return number is int ? (int)number : -1;
-        }
-
-        public static void SetPlayerNumber(this Player player, int number)
-        {
-            player.SetCustomProperties(new Hashtable { { PlayerNumbering.RoomPlayerIndexedProp, number } });
+            return number is int n ? n : -1;
         }
     }
 }

@@ -83,7 +83,6 @@ namespace Photon.Realtime
         None,
         ExceptionOnConnect,
         ServerTimeout,
-        DisconnectByServerLogic,
         InvalidRegion,
         DisconnectByClientLogic
     }
