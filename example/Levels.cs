@@ -107,19 +107,128 @@ namespace Pounce.Example
             return texts.ToArray();
         }
 
+        // the kitchen: a counter with a mug that a cat can knock onto the floor, a stove and a cupboard
         public static void Kitchen()
         {
-            Frame("Kitchen");
+            KitchenProps(Frame("Kitchen"));
         }
 
+        // the kitchen's variant: a sink under a dripping tap and a cereal box that drops cereal
         public static void Kitchen2()
         {
-            Frame("Kitchen_2");
+            Transform level = Frame("Kitchen_2");
+            KitchenProps(level);
+            GameObject sink = Go("Sink", level, 2f, -4.1f);
+            sink.Box(1.2f, 0.8f, trigger: true);
+            sink.Add<LiquidVolume>(l => l.dragAmount = 3f);
+            GameObject drop = Engine.Prefab("WaterDrop");
+            drop.Body(0.05f);
+            drop.Sphere(0.05f);
+            drop.Add<PoolableObject>();
+            Go("Tap", level, 2f, -1.5f).Add<PhysicsParticleEmitter>(e =>
+            {
+                e.prefab = drop.GetComponent<PoolableObject>();
+                e.startingPoolCount = 3;
+                e.emissionDirection = Vector3.down;
+                e.emissionRate = 4f;
+                e.minEmissionForce = 0.01f;
+                e.maxEmissionForce = 0.02f;
+                e.particleLifetime = 1f;
+            });
+            GameObject cereal = Engine.Prefab("Cereal");
+            cereal.Body(0.05f);
+            cereal.Sphere(0.06f);
+            MakeSprite("Sprite", cereal.transform);
+            Go("CerealBox", level, -1.5f, 2f).Add<SimpleObjectSpawner>(s => { s.prefab = cereal; s.initalDelay = 2f; s.spawnInterval = 1f; s.numSpawns = 3; });
         }
 
+        static void KitchenProps(Transform level)
+        {
+            Block("Counter", level, -3f, -4.2f, 2f, 0.6f, "Default");
+            GameObject mug = Go("Mug", level, -2.2f, -3.75f);
+            Rigidbody mugBody = mug.Body(0.1f);
+            mug.Box(0.25f, 0.3f);
+            MakeSprite("Sprite", mug.transform);
+            GameObject trigger = Go("PushTrigger", mug.transform);
+            trigger.Sphere(0.4f, trigger: true);
+            PhysicsTrigger physicsTrigger = trigger.Add<PhysicsTrigger>(t => t.stayForceMultiplier = 4f);
+            mug.Add<FloorObjectTracker>(f => f.physicsTrigger = physicsTrigger);
+            mug.Add<ImpactSoundPlayer>(p => p.impactSoundRanges = new[]
+            {
+                new ImpactSoundRange { clips = new[] { BlankClip }, mixerGroup = SfxGroup, minVelocity = 0.5f, maxVelocity = 3f, minVolume = 0.2f, maxVolume = 0.6f },
+                new ImpactSoundRange { clips = new[] { BlankClip }, mixerGroup = SfxGroup, minVelocity = 3f, maxVelocity = 8f, minVolume = 0.6f, maxVolume = 1f },
+            });
+
+            Transform stove = Go("Stove", level, -7.5f, 1f).transform;
+            var flames = new GameObject[3];
+            for (int i = 0; i < flames.Length; i++)
+            {
+                flames[i] = MakeSprite("Flame" + i, stove).gameObject;
+                flames[i].SetActive(i == 0);
+            }
+            stove.gameObject.Add<CycleGameObjects>(c => { c.gameObjects = flames; c.cycleInterval = 0.1f; });
+            MakeSprite("Steam", stove, 0f, 1f).gameObject.Add<ScaleTween>(t => { t.scaleDuration = 1.5f; t.loop = true; });
+
+            GameObject door = Go("CupboardDoor", level, 4f, 3f);
+            door.Body(kinematic: true);
+            door.Joint(null, ConfigurableJointMotion.Free);
+            MakeSprite("Sprite", door.transform);
+            door.Add<Oscillator>(o => { o.switchInterval = 2f; o.switchRotation = new Vector3(0f, 0f, 40f); });
+        }
+
+        // the garage: a car that backs out after the countdown (cats push it along), a workbench and a dog on a leash
+        // that chases the cats and slips its leash when it tumbles
         public static void Garage()
         {
-            Frame("Garage");
+            Transform level = Frame("Garage");
+            GameObject car = Go("Car", level, 4.5f, -4.05f);
+            Rigidbody carBody = car.Body(2f);
+            carBody.constraints = RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezePositionZ;
+            car.Box(2.4f, 0.9f);
+            MakeSprite("Sprite", car.transform);
+            GameObject trigger = Go("PushTrigger", car.transform);
+            trigger.Box(3.4f, 1.6f, trigger: true);
+            trigger.Add<PhysicsTrigger>(t => { t.stayForceMultiplier = 15f; t.maxVelocity = 2f; });
+            ConfigurableJoint reverse = car.Joint(null, ConfigurableJointMotion.Free);
+            JointDrive drive = reverse.xDrive;
+            drive.maximumForce = 0f;
+            reverse.xDrive = drive;
+            GameObject stand = Go("BonnetStand", car.transform, 0.9f, 0.5f);
+            stand.Body(kinematic: true);
+            GameObject bonnet = Go("Bonnet", car.transform, 0.9f, 0.5f);
+            bonnet.Body(kinematic: true);
+            car.Add<GarageCar>(g =>
+            {
+                g.carBody = carBody;
+                g.carReverseJoint = reverse;
+                g.wheel = MakeSprite("Wheel", car.transform, 0.8f, -0.45f).transform;
+                g.bonnetStandJoint = stand.Joint(carBody);
+                g.bonnetJoint = bonnet.Joint(stand.GetComponent<Rigidbody>());
+            });
+
+            Block("Workbench", level, -7.7f, -3.75f, 1.6f, 1.5f);
+            GameObject dog = Go("Dog", level, -1.5f, -4.25f);
+            dog.layer = LayerMask.NameToLayer(Layers.DOG);
+            Rigidbody dogBody = dog.Body(1f, 3f);
+            dog.Sphere(0.25f);
+            MakeSprite("Sprite", dog.transform);
+            dog.Joint(null, ConfigurableJointMotion.Free);
+            dog.Add<BreakJointAtAngle>(b => b.angleThreshold = 45f);
+            dog.Add<PushCatOnCollision>(p => p.extraUpwardsForce = 3f);
+            GameObject jaw = Go("Jaw", dog.transform, 0.3f, 0f);
+            Rigidbody jawBody = jaw.Body(0.1f, kinematic: true);
+            dog.Add<Dog>(d =>
+            {
+                d.mainBodySegment = dogBody;
+                d.dragForce = 15f;
+                d.jumpForce = 6f;
+                d.jumpTorque = 4f;
+                d.jumpCooldown = 1.5f;
+                d.jaw = jawBody;
+                d.jawJoint = jaw.Joint(dogBody, ConfigurableJointMotion.Limited);
+                d.jawFlapAmount = 20f;
+                d.jawFlapSpeed = 8f;
+            });
         }
 
         public static void Aquarium()
