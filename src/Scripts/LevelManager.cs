@@ -154,7 +154,7 @@ public class LevelManager : MonoBehaviourPunCallbacks
     {
       if (Input.GetKey(KeyCode.Escape))
       {
-        holdReturnToMenuTimer += Time.deltaTime;
+        holdReturnToMenuTimer += Time.unscaledDeltaTime;
         if (holdReturnToMenuTimer >= 3f)
         {
           holdReturnToMenuTimer = 0f;
