@@ -1,5 +1,6 @@
 // The levels (Assets/Scenes/Levels/..., one in LevelsInProgress/): the frame that every level shares, created in
-// the order LevelManager, CatSpawner, FishPedestal, VictoryTrigger, floors and walls, InGameUI, camera, EventSystem.
+// the order LevelManager, CatSpawner, FishPedestal, VictoryTrigger, floors and walls, InGameUI, camera, EventSystem;
+// then each level's props, so that every level prop of the scripts runs in a round.
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
@@ -113,21 +114,35 @@ namespace Pounce.Example
             KitchenProps(Frame("Kitchen"));
         }
 
-        // the kitchen's variant: a sink under a dripping tap and a cereal box that drops cereal
+        static PoolableObject drop;
+        static GameObject cereal;
+
+        // the kitchen's variant: a sink under a dripping tap and a cereal box that drops cereal; their prefabs are
+        // made once (an engine reset destroys them)
         public static void Kitchen2()
         {
+            if (drop == null)
+            {
+                Engine.Defer(() =>
+                {
+                    GameObject dropObject = Engine.Prefab("WaterDrop");
+                    dropObject.Body(0.05f);
+                    dropObject.Sphere(0.05f);
+                    drop = dropObject.Add<PoolableObject>();
+                    cereal = Engine.Prefab("Cereal");
+                    cereal.Body(0.05f);
+                    cereal.Sphere(0.06f);
+                    MakeSprite("Sprite", cereal.transform);
+                });
+            }
             Transform level = Frame("Kitchen_2");
             KitchenProps(level);
             GameObject sink = Go("Sink", level, 2f, -4.1f);
             sink.Box(1.2f, 0.8f, trigger: true);
             sink.Add<LiquidVolume>(l => l.dragAmount = 3f);
-            GameObject drop = Engine.Prefab("WaterDrop");
-            drop.Body(0.05f);
-            drop.Sphere(0.05f);
-            drop.Add<PoolableObject>();
             Go("Tap", level, 2f, -1.5f).Add<PhysicsParticleEmitter>(e =>
             {
-                e.prefab = drop.GetComponent<PoolableObject>();
+                e.prefab = drop;
                 e.startingPoolCount = 3;
                 e.emissionDirection = Vector3.down;
                 e.emissionRate = 4f;
@@ -135,10 +150,6 @@ namespace Pounce.Example
                 e.maxEmissionForce = 0.02f;
                 e.particleLifetime = 1f;
             });
-            GameObject cereal = Engine.Prefab("Cereal");
-            cereal.Body(0.05f);
-            cereal.Sphere(0.06f);
-            MakeSprite("Sprite", cereal.transform);
             Go("CerealBox", level, -1.5f, 2f).Add<SimpleObjectSpawner>(s => { s.prefab = cereal; s.initalDelay = 2f; s.spawnInterval = 1f; s.numSpawns = 3; });
         }
 
@@ -146,7 +157,7 @@ namespace Pounce.Example
         {
             Block("Counter", level, -3f, -4.2f, 2f, 0.6f, "Default");
             GameObject mug = Go("Mug", level, -2.2f, -3.75f);
-            Rigidbody mugBody = mug.Body(0.1f);
+            mug.Body(0.1f);
             mug.Box(0.25f, 0.3f);
             MakeSprite("Sprite", mug.transform);
             GameObject trigger = Go("PushTrigger", mug.transform);
