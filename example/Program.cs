@@ -29,6 +29,11 @@ namespace Pounce.Example
         public static Action<string> Output = Console.WriteLine;
         static readonly Dictionary<int, InputDevice> pads = new Dictionary<int, InputDevice>();
 
+        static Game()
+        {
+            Engine.SceneLoaded += scene => Output("--- scene " + scene + " loaded");
+        }
+
         public static int Main(string[] args)
         {
             var options = new GameOptions();
@@ -63,7 +68,6 @@ namespace Pounce.Example
             Engine.IsEditor = options.Editor;
             if (options.Seed.HasValue)
                 UnityEngine.Random.InitState(options.Seed.Value);
-            Engine.SceneLoaded += scene => Output("--- scene " + scene + " loaded");
             Assets.Register(options.CustomControllers);
             Scenes.Register();
             Engine.Start(options.Scene);
