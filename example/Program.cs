@@ -90,6 +90,7 @@ namespace Pounce.Example
                         Engine.SetKey(Key(words[1]), true);
                         Engine.Step();
                         Engine.SetKey(Key(words[1]), false);
+                        Engine.Step();
                         break;
                     case "hold":
                     case "release":
