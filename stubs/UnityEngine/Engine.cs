@@ -30,7 +30,8 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> startQueue = new List<MonoBehaviour>();
         static readonly List<(string path, Action build)> scenes = new List<(string, Action)>();
         static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
-        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        static readonly Dictionary<string, Dictionary<Type, Handler>> handlers = new Dictionary<string, Dictionary<Type, Handler>>();
         static int deferDepth;
         static int pendingScene = -1;
         static float fixedAccumulator;
@@ -45,6 +46,7 @@ namespace UnityEngine
                 DestroyNow(go);
             objects.Clear();
             components.Clear();
+            behaviours.Clear();
             coroutines.Clear();
             destroyQueue.Clear();
             startQueue.Clear();
@@ -101,7 +103,12 @@ namespace UnityEngine
         }
 
         internal static void Register(GameObject go) => objects.Add(go);
-        internal static void Register(Component c) => components.Add(c);
+        internal static void Register(Component c)
+        {
+            components.Add(c);
+            if (c is MonoBehaviour mb)
+                behaviours.Add(mb);
+        }
         internal static int RootIndex(GameObject go) => objects.Where(o => o.transform.parent == null && !o.destroyed).ToList().IndexOf(go);
 
         internal static IEnumerable<Component> LiveComponents() => components.Where(c => !c.destroyed && c.gameObject.IsLive);
@@ -145,32 +152,45 @@ namespace UnityEngine
             }
         }
 
-        static MethodInfo FindMethod(Type type, string name)
+        sealed class Handler
         {
-            if (methods.TryGetValue((type, name), out MethodInfo found))
+            public MethodInfo Method;
+            public bool HasArgument;
+        }
+
+        // the message methods of a script type, private ones of base classes too, as Unity finds them
+        static Handler FindHandler(Type type, string name)
+        {
+            if (!handlers.TryGetValue(name, out Dictionary<Type, Handler> byType))
+                handlers[name] = byType = new Dictionary<Type, Handler>();
+            if (byType.TryGetValue(type, out Handler found))
                 return found;
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
             {
-                found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                MethodInfo method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                     .FirstOrDefault(m => m.Name == name && m.GetParameters().Length <= 1);
-                if (found != null)
+                if (method != null)
+                {
+                    found = new Handler { Method = method, HasArgument = method.GetParameters().Length == 1 };
                     break;
+                }
             }
-            return methods[(type, name)] = found;
+            return byType[type] = found;
         }
-
-        internal static bool HasMethod(Component c, string name) => c is MonoBehaviour && FindMethod(c.GetType(), name) != null;
 
         internal static void Call(Component c, string name, object arg = null)
         {
-            if (!(c is MonoBehaviour))
-                return;
-            MethodInfo method = FindMethod(c.GetType(), name);
-            if (method == null)
+            if (c is MonoBehaviour)
+                Invoke(c, FindHandler(c.GetType(), name), arg);
+        }
+
+        static void Invoke(Component c, Handler handler, object arg)
+        {
+            if (handler == null)
                 return;
             try
             {
-                method.Invoke(c, method.GetParameters().Length == 1 ? new[] { arg } : null);
+                handler.Method.Invoke(c, handler.HasArgument ? new[] { arg } : null);
             }
             catch (TargetInvocationException e)
             {
@@ -235,6 +255,8 @@ namespace UnityEngine
             c.OnEngineDestroy();
             c.destroyed = true;
             components.Remove(c);
+            if (c is MonoBehaviour mb)
+                behaviours.Remove(mb);
         }
 
         public static void LoadScene(int buildIndex)
@@ -319,10 +341,17 @@ namespace UnityEngine
         static void Broadcast(string message)
         {
             // a behaviour enabled during this pass waits for the next frame
-            foreach (MonoBehaviour mb in components.OfType<MonoBehaviour>().Where(mb => IsRunning(mb) && HasMethod(mb, message)).ToList())
+            var targets = new List<(MonoBehaviour, Handler)>();
+            foreach (MonoBehaviour mb in behaviours)
+            {
+                Handler handler = FindHandler(mb.GetType(), message);
+                if (handler != null && IsRunning(mb))
+                    targets.Add((mb, handler));
+            }
+            foreach ((MonoBehaviour mb, Handler handler) in targets)
             {
                 if (IsRunning(mb))
-                    Call(mb, message);
+                    Invoke(mb, handler, null);
             }
         }
 
