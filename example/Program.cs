@@ -120,6 +120,8 @@ namespace Pounce.Example
 
         static void Pad(int number, string[] words)
         {
+            if (words[0] == "attach" || words[0] == "detach")
+                Engine.Step(); // plugged in or out during play: a scene just loaded has had its Start, as in Unity
             if (words[0] == "attach")
             {
                 pads[number] = new InputDevice("Pad " + number) { DeviceStyle = InputDeviceStyle.XboxOne };
