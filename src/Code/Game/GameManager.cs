@@ -131,7 +131,7 @@ public class GameManager : MonoBehaviour
             {
                 if(levelGroupsCopy[i].Count > 0)
                 {
-                    if(levelGroupsCopy[i][0].Equals(lastLevelName))// If we find our lastLevelName, remove it from this copy
+                    if(levelGroupsCopy[i].Contains(lastLevelName))// If we find our lastLevelName, remove it from this copy
                     {
                         levelGroupsCopy.RemoveAt(i);
                     }
