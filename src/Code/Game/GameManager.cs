@@ -209,9 +209,9 @@ public class GameManager : MonoBehaviour
 
         if(PhotonNetwork.OfflineMode)// If we're in offline mode, we've got to be careful that players are inserted at their correct index, as we find them from their index throughout the game
         {
-            if(playerNumber != localPlayers.Count)
+            if(localPlayers.Exists(p => p.playerNumber > playerNumber))
             {
-                localPlayers.Insert(playerNumber, newLocalPlayer);
+                localPlayers.Insert(localPlayers.Count(p => p.playerNumber < playerNumber), newLocalPlayer);
             }
             else
             {
