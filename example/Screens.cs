@@ -26,7 +26,7 @@ namespace Pounce.Example
             {
                 float x = -6f + 4f * i;
                 manager.catSpawnPositions[i] = Go("CatSpawnPosition" + i, manager.transform, x, -3.5f).transform;
-                manager.controllerSpawnPositions[i] = Go("ControllerSpawnPosition" + i, manager.transform, x, 3f).transform;
+                manager.controllerSpawnPositions[i] = Go("ControllerSpawnPosition" + i, manager.transform, x, 2.5f).transform;
                 Color color = config.playerColors[i];
                 manager.controllerColors[i] = color;
                 manager.controllerButtonColors[i] = Color.Lerp(color, Color.white, 0.6f);
