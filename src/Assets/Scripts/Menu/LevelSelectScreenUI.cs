@@ -76,7 +76,7 @@ public class LevelSelectScreenUI : MonoBehaviour
 					HandleButtonClick(levelName);
 				});
 
-				if (i == 0) // select the first level button
+				if (EventSystem.current.currentSelectedGameObject == null) // select the first level button
 				{
 					EventSystem.current.SetSelectedGameObject(button.gameObject);
 				}
