@@ -65,10 +65,10 @@ namespace Pounce.Tests
         public void TiedPlayersTakeSeparatePlacesInJoinOrderAndOnlyTheTopThreeGetMedals()
         {
             GameManager game = Players(4, 2, 1, 1, 1);
-            Assert.Equal(new[] { 0, 1, 2, 3 }, game.localPlayers.Select(game.GetPlayerVictoryPosition));
             Run("load VictoryScreen\nwait 2");
             Assert.Equal((2, 1, 1), (Medals("GoldFishMedal"), Medals("SilverFishMedal"), Medals("BronzeFishMedal")));
-            AssertAtPlace(3, 3);
+            for (int player = 0; player < 4; player++)
+                AssertAtPlace(player, player);
             Assert.Same(game.GameConfig.playerVictoryFlags[2], Find<VictoryScreenManager>().thirdPlaceFlag.sprite);
         }
 
