@@ -104,7 +104,7 @@ namespace Pounce.Tests
         public void RepeatedLevelReloadsAfterEachRoundUntilTheGameIsWon()
         {
             GameManager game = Players(0, 0, 0);
-            Run("load LevelSelectScreen\nwait 0.1\npress Return\nwait 4");
+            Run("load LevelSelectScreen\nwait 0.1\npress Return\nwait 0.1");
             Assert.Equal("Kitchen", Scene);
             for (int round = 1; round < 4; round++)
             {
@@ -112,7 +112,6 @@ namespace Pounce.Tests
                 LevelManager.Instance.EndRound();
                 Run("wait 4.1");
                 Assert.Equal((round, "Kitchen"), (game.GetNumRoundsPlayed(), Scene));
-                Run("wait 4");
             }
             LevelManager.Instance.EndRound();
             Run("wait 4.1");
