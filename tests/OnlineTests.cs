@@ -44,9 +44,9 @@ namespace Pounce.Tests
             JoinOnlineGameManager manager = JoinScreen("Ann");
             PlayerPrefs.SetString(PhotonPropertyKeys.NetworkRegionPlayerPrefsKey, "us");
             Assert.Equal("Ann", manager.playerNameInputField.textComponent.text);
-            Run("press Return");
+            Run("hold Return\nwait 0.017");
             Assert.Equal("connecting...", manager.connectingInfoText.text);
-            Run("wait 0.02");
+            Run("release Return\nwait 0.02");
             Assert.Equal("connected!", manager.connectingInfoText.text);
             Assert.Equal("us", PhotonNetwork.CloudRegion);
             Run("wait 0.1");

@@ -13,6 +13,7 @@ namespace UnityEngine
         // the world shape (UpdateShape): centre, half extents of the bounds, sphere radius (0 for a box); step data
         [NonSerialized] internal Vector3 wc, wh;
         [NonSerialized] internal float wr;
+        [NonSerialized] internal int shapeStep = -1;
         [NonSerialized] internal Rigidbody body;
 
         public Rigidbody attachedRigidbody

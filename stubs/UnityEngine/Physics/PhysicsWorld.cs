@@ -78,14 +78,22 @@ namespace UnityEngine
             {
                 if (IsLive(c) && (layerMask & (1 << c.gameObject.layer)) != 0)
                 {
-                    c.UpdateShape();
+                    // as Unity's physics scene: shapes from the last step (new colliders get theirs now)
+                    if (c.shapeStep != stepCount)
+                    {
+                        c.UpdateShape();
+                        c.shapeStep = stepCount;
+                    }
                     yield return c;
                 }
             }
         }
 
+        static int stepCount;
+
         static void Step(float dt)
         {
+            stepCount++;
             moves.Clear();
             foreach (Rigidbody rb in bodies)
             {
@@ -118,6 +126,7 @@ namespace UnityEngine
                 c.body = c.attachedRigidbody;
                 c.body?.parts.Add(c);
                 c.UpdateShape();
+                c.shapeStep = stepCount;
                 live.Add(c);
             }
             FindPairs();
