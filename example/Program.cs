@@ -118,6 +118,10 @@ namespace Pounce.Example
             {
                 Output("?? " + e.Message + ": " + line);
             }
+            catch (Exception e)
+            {
+                Debug.LogException(e); // thrown by the game's own handler of an input or network event
+            }
         }
 
         static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
