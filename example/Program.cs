@@ -29,6 +29,11 @@ namespace Pounce.Example
         public static Action<string> Output = Console.WriteLine;
         static readonly Dictionary<int, InputDevice> pads = new Dictionary<int, InputDevice>();
 
+        static Game()
+        {
+            Engine.SceneLoaded += scene => Output("--- scene " + scene + " loaded");
+        }
+
         public static int Main(string[] args)
         {
             var options = new GameOptions();
@@ -63,7 +68,6 @@ namespace Pounce.Example
             Engine.IsEditor = options.Editor;
             if (options.Seed.HasValue)
                 UnityEngine.Random.InitState(options.Seed.Value);
-            Engine.SceneLoaded += scene => Output("--- scene " + scene + " loaded");
             Assets.Register(options.CustomControllers);
             Scenes.Register();
             Engine.Start(options.Scene);
@@ -86,6 +90,7 @@ namespace Pounce.Example
                         Engine.SetKey(Key(words[1]), true);
                         Engine.Step();
                         Engine.SetKey(Key(words[1]), false);
+                        Engine.Step();
                         break;
                     case "hold":
                     case "release":
@@ -113,6 +118,10 @@ namespace Pounce.Example
             {
                 Output("?? " + e.Message + ": " + line);
             }
+            catch (Exception e)
+            {
+                Debug.LogException(e); // thrown by the game's own handler of an input or network event
+            }
         }
 
         static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
@@ -120,6 +129,8 @@ namespace Pounce.Example
 
         static void Pad(int number, string[] words)
         {
+            if (words[0] == "attach" || words[0] == "detach")
+                Engine.Step(); // plugged in or out during play: a scene just loaded has had its Start, as in Unity
             if (words[0] == "attach")
             {
                 pads[number] = new InputDevice("Pad " + number) { DeviceStyle = InputDeviceStyle.XboxOne };
