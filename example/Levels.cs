@@ -28,7 +28,7 @@ namespace Pounce.Example
                 spawner.spawnAnchors.Add(new SpawnAnchor { playerNumber = i, anchorTransform = anchor.transform, flipCat = i == 3, playerIndicator = indicator });
             }
 
-            FishPedestal pedestal = Go("FishPedestal", level, 0f, -3.6f).Add<FishPedestal>();
+            FishPedestal pedestal = Go("FishPedestal", level, 0f, -3.5f).Add<FishPedestal>();
             pedestal.regularPedestal = Block("RegularPedestal", pedestal.transform, 0f, 0f, 0.8f, 0.4f);
             pedestal.luckyPedestal = Block("LuckyPedestal", pedestal.transform, 0f, 0f, 0.8f, 0.4f);
             pedestal.bubbles = Go("Bubbles", pedestal.transform, 0f, 0.8f);

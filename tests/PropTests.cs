@@ -6,8 +6,8 @@ using static Pounce.Tests.Harness;
 
 namespace Pounce.Tests
 {
-    // the level props of J13, each level's in one test (played from the editor: player 0 on pad 1, player 1 on the
-    // keyboard), and the debug panels of J14
+    // the level props of J13, each level's in one test (a local game: player 0 on pad 1, player 1 on the keyboard),
+    // and the debug panels of J14
     public class PropTests
     {
         static Cat CatOf(int player) => Object.FindObjectsOfType<Cat>().First(c => c.localPlayer.playerNumber == player);
@@ -16,8 +16,8 @@ namespace Pounce.Tests
 
         static void Play(string level)
         {
-            Boot(level, editor: true);
-            Run("pad 1 attach\nwait 3.6");
+            RoundTests.Join(2, level: level);
+            Run("wait 3.6");
         }
 
         [Fact]
@@ -150,7 +150,7 @@ namespace Pounce.Tests
         {
             Play("Kitchen");
             Run("press Tab\nwait 0.1\nscreen");
-            Assert.True(Printed("gui: PHOTON DEBUGGING: /  Is connected to Photon? True (OFFLINE MODE) /  Current Room: Local Game Room (Editor Level Scene)"));
+            Assert.True(Printed("gui: PHOTON DEBUGGING: /  Is connected to Photon? True (OFFLINE MODE) /  Current Room: Local Game Room"));
             Assert.True(Printed("gui: FISH STATS: / isGrabbed: False"));
             Output.Clear();
             Run("press Tab\nwait 0.1\nscreen");

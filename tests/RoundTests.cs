@@ -1,7 +1,6 @@
 using System.Linq;
 using InControl;
 using Photon.Pun;
-using Photon.Realtime;
 using UnityEngine;
 using Xunit;
 using static Pounce.Tests.Harness;
@@ -15,22 +14,14 @@ namespace Pounce.Tests
         static Cat CatOf(int player) => Object.FindObjectsOfType<Cat>().First(c => c.localPlayer.playerNumber == player);
         static int LevelStarts => Output.Count(line => line.StartsWith("LevelManager start"));
 
-        // the local game that the join screen starts: an offline room and its players (player 0 on pad 1, player 1 on
-        // the keyboard, or custom controllers), then a level loaded
-        static void Join(int players, bool customControllers = false)
+        // a local game: players join on the join screen (player 0 on pad 1, player 1 on the keyboard, players 2 and 3 on
+        // pads 2 and 3; or custom controllers), then a level is loaded
+        internal static void Join(int players, bool customControllers = false, string level = "Kitchen")
         {
-            Boot(customControllers: customControllers);
-            Run("pad 1 attach");
-            PhotonNetwork.Disconnect();
-            PhotonNetwork.OfflineMode = true;
-            PhotonNetwork.JoinOrCreateRoom("Local Game Room", new RoomOptions(), TypedLobby.Default);
-            Game.ResetGameProperties();
-            for (int i = 0; i < players; i++)
-            {
-                CustomController custom = customControllers ? new CustomController(Game.GameConfig.customControllerButtons[i]) : null;
-                Game.AddLocalPlayer(i, "Player " + i, i == 0 && !customControllers ? InputManager.Devices[0] : null, i == 1 && !customControllers, custom, i);
-            }
-            Run("load Kitchen");
+            Boot("JoinScreen", customControllers: customControllers);
+            string[] joins = customControllers ? new[] { "press Q", "press U" }
+                : new[] { "pad 1 attach\npad 1 press Action1", "press Space", "pad 2 attach\npad 2 press Action1", "pad 3 attach\npad 3 press Action1" };
+            Run(string.Join("\n", joins.Take(players)) + "\nwait 1\nload " + level);
         }
 
         // moves a cat's body so that its grab anchor touches the point (where the keys can't bring it in a test)
@@ -58,11 +49,14 @@ namespace Pounce.Tests
             Assert.True(keys.body.isKinematic && Level.isCountingDown);
             Assert.True(Level.fish == pedestal.regularFish && pedestal.regularFishPlaceholder.activeSelf && !pedestal.luckyFish.gameObject.activeSelf);
 
-            // the pad walks its cat left; the keyboard cat walks off the counter, jumps to the fish, then carries it
-            // under the pedestal to the goal (a second jump in the air does nothing)
+            // the pad walks its cat left; the keyboard cat walks off the counter (till it is 1.3 left of the fish), jumps
+            // up to the fish, then carries it under the pedestal to the goal (a second jump in the air does nothing)
             Run("pad 1 stick -1 0\nwait 2.6");
             Assert.False(keys.body.isKinematic || Level.isCountingDown || anchor.playerIndicator.activeSelf);
-            Run("hold D\nwait 1.3\nrelease D\nwait 0.3\nhold W\npress Space\nwait 0.2\nrelease W\nhold D\nwait 0.3\npress Space\npad 1 stick 0 0");
+            Run("hold D");
+            for (int i = 0; i < 100 && keys.body.transform.position.x < -1.3f; i++)
+                Run("wait 0.02");
+            Run("release D\nwait 0.3\nhold W\npress Space\nwait 0.2\nrelease W\nwait 0.2\npress Space\nwait 0.6\nhold D\npad 1 stick 0 0");
             Assert.True(keys.HasFish && pad.body.transform.position.x < -6.2f);
             Run("wait 5");
             Assert.True(Level.HasRoundEnded);
@@ -124,7 +118,8 @@ namespace Pounce.Tests
         public void LevelFromTheEditor()
         {
             Boot("Kitchen", editor: true);
-            Run("pad 1 attach\nwait 1");
+            InputManager.AttachDevice(new InputDevice("Pad")); // plugged in when Play is pressed
+            Run("wait 1");
             Assert.Equal("Local Game Room (Editor Level Scene)", PhotonNetwork.CurrentRoom.Name);
             Assert.Same(InputManager.Devices[0], Game.localPlayers[0].inputDevice);
             Assert.True(Game.localPlayers[1].useKeyboard && Game.NumLocalPlayers == 2);
