@@ -11,7 +11,6 @@ namespace Pounce.Tests
     public class PropTests
     {
         static Cat CatOf(int player) => Object.FindObjectsOfType<Cat>().First(c => c.localPlayer.playerNumber == player);
-        static T Named<T>(string name) where T : Component => Object.FindObjectsOfType<T>().First(c => c.name == name);
         static IEnumerable<AudioSource> Sounds(string name) => Object.FindObjectsOfType<AudioSource>().Where(a => a.name == name && a.isPlaying);
 
         static void Play(string level)
