@@ -129,7 +129,7 @@ namespace Pounce.Example
 
         static void Pad(int number, string[] words)
         {
-            if (words[0] == "attach" || words[0] == "detach")
+            if ((words[0] == "attach" || words[0] == "detach") && Time.frameCount > 0)
                 Engine.Step(); // plugged in or out during play: a scene just loaded has had its Start, as in Unity
             if (words[0] == "attach")
             {

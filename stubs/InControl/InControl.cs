@@ -200,7 +200,8 @@ namespace InControl
             }
             devices.Add(device);
             device.IsAttached = true;
-            if (OnDeviceAttached != null)
+            // a device plugged in before the first frame is there when InControl starts: no script hears of it
+            if (OnDeviceAttached != null && Time.frameCount > 0)
             {
                 OnDeviceAttached(device);
             }
