@@ -218,7 +218,8 @@ namespace Pounce.Example
             });
 
             Block("Workbench", level, -7.7f, -3.75f, 1.6f, 1.5f);
-            GameObject dog = Go("Dog", level, -1.5f, -4.25f);
+            // behind the cats, off their way to the fish: no leash holds it, and a dog under a cat keeps tossing it up
+            GameObject dog = Go("Dog", level, -4.8f, -4.15f);
             dog.layer = LayerMask.NameToLayer(Layers.DOG);
             Rigidbody dogBody = dog.Body(1f, 3f);
             dog.Sphere(0.25f);

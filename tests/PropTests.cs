@@ -115,17 +115,17 @@ namespace Pounce.Tests
             Play("Garage");
             Dog dog = Find<Dog>();
             GarageCar car = Find<GarageCar>();
-            Rigidbody cat = CatOf(1).body;
+            Rigidbody cat = CatOf(1).body, padCat = CatOf(0).body;
             Assert.True(dog.transform.position.x < -2.5f);
 
-            // the dog has run under the nearest cat, which lands on it and is pushed up; with the cat above it the dog
-            // jumps, tumbles and slips its leash; its jaw flaps all along
+            // the dog has run under the nearest cat (the pad's), which lands on it and is pushed up; with the cat above it
+            // the dog jumps, tumbles and slips its leash; its jaw flaps all along
             float catRise = 0f, dogRise = 0f;
             var jaw = new HashSet<float>();
             for (int i = 0; i < 10; i++)
             {
                 Run("wait 0.1");
-                catRise = Mathf.Max(catRise, cat.velocity.y);
+                catRise = Mathf.Max(catRise, padCat.velocity.y);
                 dogRise = Mathf.Max(dogRise, dog.mainBodySegment.velocity.y);
                 jaw.Add(dog.jawJoint.targetRotation.eulerAngles.z);
             }
