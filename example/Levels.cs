@@ -243,9 +243,12 @@ namespace Pounce.Example
             });
         }
 
+        // in progress: the bird that will hunt the fish, and a spinning bubble, both unfinished in the game's scripts
         public static void Aquarium()
         {
-            Frame("Aquarium");
+            Transform level = Frame("Aquarium");
+            Go("Bird", level, 5f, 3f).Add<Bird>();
+            MakeSprite("Bubble", level, -5f, 2f).gameObject.Add<RandomRotation>();
         }
     }
 }
