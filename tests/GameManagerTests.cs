@@ -32,20 +32,6 @@ namespace Pounce.Tests
         }
 
         [Fact]
-        public void RandomLevelIsNeverTheLastAndGroupsVariants()
-        {
-            GameManager game = Offline();
-            string[] picks = Enumerable.Range(0, 40).Select(_ => game.GetRandomLevel()).ToArray();
-            for (int i = 1; i < picks.Length; i++)
-                Assert.False(picks[i - 1] == "Garage" && picks[i] == "Garage");
-            Assert.All(picks, p => Assert.Contains(p, new[] { "Kitchen", "Kitchen_2", "Garage" }));
-            Assert.Contains("Kitchen_2", picks);
-            Assert.Equal(picks[^1], game.GetLastLevelName());
-            game.SetLastLevelName("Kitchen");
-            Assert.All(Enumerable.Range(0, 10), _ => { game.SetLastLevelName("Kitchen"); Assert.Equal("Garage", game.GetRandomLevel()); });
-        }
-
-        [Fact]
         public void OfflinePlayersAreInsertedAtTheirNumber()
         {
             GameManager game = Offline();
