@@ -10,7 +10,7 @@ namespace Pounce.Example
 {
     static class Menus
     {
-        public static readonly string[] Regions = { "asia", "au", "cae", "eu", "in", "jp", "kr", "sa", "us", "usw" };
+        public static readonly string[] Regions = { "asia", "au", "cae", "eu", "in", "jp", "kr", "ru", "rue", "sa", "us", "usw", "za" };
 
         // the room that menu cats stand and walk in
         public static void Room(Transform parent)
