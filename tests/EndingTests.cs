@@ -24,7 +24,6 @@ namespace Pounce.Tests
 
         static int Medals(string name) => Object.FindObjectsOfType<ImpactSoundPlayer>().Count(m => m.name.StartsWith(name));
 
-        static Cat CatOf(int playerNumber) => Object.FindObjectsOfType<Cat>().Single(c => c.localPlayer.playerNumber == playerNumber);
 
         static string[] Names(Transform parent) => Enumerable.Range(0, parent.childCount).Select(i => parent.GetChild(i).name).ToArray();
 

@@ -32,6 +32,8 @@ namespace Pounce.Tests
 
         public static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
 
+        public static Cat CatOf(int player) => Object.FindObjectsOfType<Cat>().Single(c => c.localPlayer.playerNumber == player);
+
         public static bool Printed(string text) => Output.Any(line => line.Contains(text));
 
         public static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;

@@ -9,7 +9,6 @@ namespace Pounce.Tests
     public class JoinTests
     {
         static GameManager Game => GameManager.Instance;
-        static Cat CatOf(int player) => Object.FindObjectsOfType<Cat>().Single(c => c.localPlayer.playerNumber == player);
         static HangingController ControllerOf(int player) => Object.FindObjectsOfType<HangingController>().SingleOrDefault(h => h.assignedToPlayerNumber == player);
         static PlayerReadyStateUI ReadyUi(int player) => Find<JoinScreenManager>().readyStateUIs[player];
 

@@ -10,7 +10,6 @@ namespace Pounce.Tests
     // and the debug panels of J14
     public class PropTests
     {
-        static Cat CatOf(int player) => Object.FindObjectsOfType<Cat>().First(c => c.localPlayer.playerNumber == player);
         static IEnumerable<AudioSource> Sounds(string name) => Object.FindObjectsOfType<AudioSource>().Where(a => a.name == name && a.isPlaying);
 
         static void Play(string level)

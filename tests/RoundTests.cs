@@ -11,7 +11,6 @@ namespace Pounce.Tests
     {
         static GameManager Game => GameManager.Instance;
         static LevelManager Level => LevelManager.Instance;
-        static Cat CatOf(int player) => Object.FindObjectsOfType<Cat>().First(c => c.localPlayer.playerNumber == player);
         static int LevelStarts => Output.Count(line => line.StartsWith("LevelManager start"));
 
         // a local game: players join on the join screen (player 0 on pad 1, player 1 on the keyboard, players 2 and 3 on
