@@ -82,12 +82,12 @@ namespace Pounce.Example
 
         // a static, solid block that cats stand and stick on
         public static GameObject Block(string name, Transform parent, float x, float y, float width, float height, string layer = Layers.FLOOR,
-            SurfaceMaterialType material = SurfaceMaterialType.Wood, bool sticky = true)
+            SurfaceMaterialType material = SurfaceMaterialType.Wood)
         {
             GameObject go = Go(name, parent, x, y);
             go.layer = LayerMask.NameToLayer(layer);
             go.Add<BoxCollider>(b => b.size = new Vector3(width, height, 1f));
-            go.Add<Surface>(s => { s.surfaceMaterialType = material; s.isSticky = sticky; });
+            go.Add<Surface>(s => s.surfaceMaterialType = material);
             MakeSprite("Sprite", go.transform);
             return go;
         }

@@ -1,6 +1,5 @@
 // The end of a local game: VictoryScreen (the podium, its flags and medals) and LevelSelectScreen (a button per level).
 using UnityEngine;
-using UnityEngine.UI;
 using static Pounce.Example.Build;
 
 namespace Pounce.Example

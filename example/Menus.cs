@@ -1,6 +1,5 @@
 // The menu scenes: MainMenu (with the options menu that levels share) and GameModeScreen.
 using System.Collections.Generic;
-using Photon.Pun;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -41,7 +40,7 @@ namespace Pounce.Example
             for (int i = 0; i < logo.Length; i++)
             {
                 GameObject letter = Go("Letter" + logo[i], menu.logoContainer.transform, -2.5f + i, 0.3f);
-                Rigidbody letterBody = letter.Body(kinematic: true);
+                letter.Body(kinematic: true);
                 letter.Box(0.8f, 1f);
                 letter.Joint(null, ConfigurableJointMotion.Free);
                 letter.Add<TextMeshPro>(t => t.text = logo[i].ToString());

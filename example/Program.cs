@@ -8,7 +8,6 @@ using System.IO;
 using System.Linq;
 using InControl;
 using Photon.Pun;
-using Photon.Realtime;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
