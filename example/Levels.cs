@@ -187,8 +187,10 @@ namespace Pounce.Example
             door.Add<Oscillator>(o => { o.switchInterval = 2f; o.switchRotation = new Vector3(0f, 0f, 40f); });
         }
 
-        // the garage: a car that backs out after the countdown (cats push it along), a workbench and a dog on a leash
-        // that chases the cats and slips its leash when it tumbles
+        // the garage: a car that opens its bonnet and sets its reverse drive after the countdown (joints are not solved,
+        // so it moves only as cats push it through its trigger), a workbench, and a dog that chases the cats, starting
+        // behind them, off their way to the fish: its leash joint holds nothing and breaks when it tumbles, and a dog
+        // under a cat keeps tossing it up
         public static void Garage()
         {
             Transform level = Frame("Garage");
@@ -218,7 +220,6 @@ namespace Pounce.Example
             });
 
             Block("Workbench", level, -7.7f, -3.75f, 1.6f, 1.5f);
-            // behind the cats, off their way to the fish: no leash holds it, and a dog under a cat keeps tossing it up
             GameObject dog = Go("Dog", level, -4.8f, -4.15f);
             dog.layer = LayerMask.NameToLayer(Layers.DOG);
             Rigidbody dogBody = dog.Body(1f, 3f);

@@ -96,7 +96,7 @@ namespace Pounce.Example
                     if (cat != null)
                         PhotonServer.RemoteRpc(name, cat.PhotonView.ViewID, "VoteToRestartLevel");
                     else
-                        Debug.Log("PhotonServer: " + name + " has no cat to vote with");
+                        Debug.Log("remote: " + name + " has no cat to vote with");
                     break;
                 case "leave":
                     PhotonServer.RemoteLeave(name);
@@ -125,7 +125,7 @@ namespace Pounce.Example
             OnlineGameWaitingRoomManager room = UnityEngine.Object.FindObjectOfType<OnlineGameWaitingRoomManager>();
             if (number < 0 || (spawner == null && room == null))
             {
-                Debug.Log("PhotonServer: " + name + " cannot spawn: " + (number < 0 ? "in no room" : "no spawn anchors here"));
+                Debug.Log("remote: " + name + " cannot spawn: " + (number < 0 ? "in no room" : "no spawn anchors here"));
                 return;
             }
             SpawnAnchor anchor = spawner != null ? spawner.spawnAnchors[number] : new SpawnAnchor { anchorTransform = room.catSpawnPositions[number] };
