@@ -6,8 +6,8 @@ using static Pounce.Tests.Harness;
 
 namespace Pounce.Tests
 {
-    // the level props of J13, each level's in one test (a local game: player 0 on pad 1, player 1 on the keyboard),
-    // and the debug panels of J14
+    // the level props and effects, each level's in one test (a local game: player 0 on pad 1, player 1 on the
+    // keyboard), and the debug panels
     public class PropTests
     {
         static IEnumerable<AudioSource> Sounds(string name) => Object.FindObjectsOfType<AudioSource>().Where(a => a.name == name && a.isPlaying);
