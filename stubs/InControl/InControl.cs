@@ -1,8 +1,8 @@
 // Stand-in for InControl: InputManager with devices that the host attaches and detaches (raising OnDeviceAttached /
-// OnDeviceDetached), and InputDevice controls whose state the host sets (Press: down for one frame, Hold, sticks);
-// states advance once a frame on Engine.EarlyUpdate, so WasPressed/WasReleased hold for the frame of the change.
-// ActiveDevice is the last attached device whose input changed, else InputDevice.Null. Vibration is kept as a
-// readable intensity. No hardware, dead zones, repeat, PlayerActions/bindings, keyboard, mouse or touch devices.
+// OnDeviceDetached), and InputDevice controls whose state the host sets (Press: down for one frame, the left stick);
+// states advance once a frame on Engine.EarlyUpdate, so WasPressed holds for the frame of the press.
+// ActiveDevice is the last attached device whose input changed, else InputDevice.Null. Vibrate and StopVibration
+// do nothing. No hardware, dead zones, repeat, PlayerActions/bindings, keyboard, mouse or touch devices.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -25,31 +25,22 @@ namespace InControl
 
     public class InputControl
     {
-        internal bool held;
         internal bool pulse;
         internal float analog;
+        private float value;
 
-        internal InputControl(InputControlType target)
-        {
-            Target = target;
-        }
-
-        public InputControlType Target { get; private set; }
-        public float Value { get; private set; }
         public bool IsPressed { get; private set; }
         public bool WasPressed { get; private set; }
-        public bool WasReleased { get; private set; }
 
         internal bool Update()
         {
-            float value = Math.Max(held || pulse ? 1f : 0f, analog);
+            float next = Math.Max(pulse ? 1f : 0f, analog);
             bool wasDown = IsPressed;
-            bool changed = value != Value;
+            bool changed = next != value;
             pulse = false;
-            Value = value;
+            value = next;
             IsPressed = value > 0f;
             WasPressed = IsPressed && !wasDown;
-            WasReleased = !IsPressed && wasDown;
             return changed;
         }
     }
@@ -58,13 +49,7 @@ namespace InControl
     {
         internal Vector2 next;
 
-        public float X { get; private set; }
-        public float Y { get; private set; }
-
-        public Vector2 Value
-        {
-            get { return new Vector2(X, Y); }
-        }
+        public Vector2 Value { get; private set; }
 
         public static implicit operator Vector2(TwoAxisInputControl control)
         {
@@ -73,9 +58,8 @@ namespace InControl
 
         internal bool Update()
         {
-            bool changed = X != next.x || Y != next.y;
-            X = next.x;
-            Y = next.y;
+            bool changed = Value.x != next.x || Value.y != next.y;
+            Value = next;
             return changed;
         }
     }
@@ -86,22 +70,19 @@ namespace InControl
 
         private readonly InputControl[] controls;
 
+        // the name is not kept: nothing reads it
         public InputDevice(string name)
         {
-            Name = name;
             LeftStick = new TwoAxisInputControl();
             RightStick = new TwoAxisInputControl();
             controls = new InputControl[Enum.GetValues(typeof(InputControlType)).Length];
             for (int i = 0; i < controls.Length; i++)
             {
-                controls[i] = new InputControl((InputControlType)i);
+                controls[i] = new InputControl();
             }
         }
 
-        public string Name { get; private set; }
         public InputDeviceStyle DeviceStyle { get; set; }
-        public bool IsAttached { get; internal set; }
-        public float VibrationIntensity { get; private set; }
         public TwoAxisInputControl LeftStick { get; private set; }
         public TwoAxisInputControl RightStick { get; private set; }
         public InputControl Action1 { get { return GetControl(InputControlType.Action1); } }
@@ -120,24 +101,16 @@ namespace InControl
 
         public void Vibrate(float intensity)
         {
-            VibrationIntensity = intensity;
         }
 
         public void StopVibration()
         {
-            VibrationIntensity = 0f;
         }
 
         // Host: the control is down for the next frame only.
         public void Press(InputControlType controlType)
         {
             GetControl(controlType).pulse = true;
-        }
-
-        // Host: the control stays down from the next frame until released.
-        public void Hold(InputControlType controlType, bool held)
-        {
-            GetControl(controlType).held = held;
         }
 
         // Host: the left stick's position from the next frame on (LeftStickUp etc. follow it).
@@ -160,10 +133,10 @@ namespace InControl
 
         private void SetDirections(TwoAxisInputControl stick, InputControlType up)
         {
-            controls[(int)up].analog = Math.Max(0f, stick.Y);
-            controls[(int)up + 1].analog = Math.Max(0f, -stick.Y);
-            controls[(int)up + 2].analog = Math.Max(0f, -stick.X);
-            controls[(int)up + 3].analog = Math.Max(0f, stick.X);
+            controls[(int)up].analog = Math.Max(0f, stick.Value.y);
+            controls[(int)up + 1].analog = Math.Max(0f, -stick.Value.y);
+            controls[(int)up + 2].analog = Math.Max(0f, -stick.Value.x);
+            controls[(int)up + 3].analog = Math.Max(0f, stick.Value.x);
         }
     }
 
@@ -199,7 +172,6 @@ namespace InControl
                 return;
             }
             devices.Add(device);
-            device.IsAttached = true;
             // a device plugged in before the first frame is there when InControl starts: no script hears of it
             if (OnDeviceAttached != null && Time.frameCount > 0)
             {
@@ -213,7 +185,6 @@ namespace InControl
             {
                 return;
             }
-            device.IsAttached = false;
             if (activeDevice == device)
             {
                 activeDevice = null;
