@@ -1,4 +1,4 @@
-// Stand-in for ExitGames.Client.Photon (Photon's client library): Hashtable, EventData, SendOptions.
+// Stand-in for ExitGames.Client.Photon (Photon's client library): Hashtable, EventData (its code only), SendOptions.
 // Not here: serialization, the protocol, peers; SendOptions change nothing.
 using System.Collections.Generic;
 
@@ -30,13 +30,10 @@ namespace ExitGames.Client.Photon
     public class EventData
     {
         public byte Code;
-        public object CustomData;
-        public int Sender;
     }
 
     public struct SendOptions
     {
-        public static readonly SendOptions SendReliable = new SendOptions { Reliability = true };
-        public bool Reliability;
+        public static readonly SendOptions SendReliable = new SendOptions();
     }
 }

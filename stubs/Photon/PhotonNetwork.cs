@@ -1,6 +1,6 @@
 // Stand-in for PUN 2's PhotonNetwork: offline mode, connecting to the in-process PhotonServer, matchmaking, properties,
-// Instantiate, RPCs, RaiseEvent, LoadLevel, time; online answers come next frame. Not here: lobbies, Destroy, reconnects,
-// pausing messages during a level load, destroying our own objects on leaving a room (the next scene load does).
+// Instantiate, RPCs, RaiseEvent (its code only), LoadLevel, time; online answers come next frame. Not here: lobbies, Destroy,
+// reconnects, pausing messages during a level load, destroying our own objects on leaving a room (the next scene load does).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -136,7 +136,7 @@ namespace Photon.Pun
 
         public static bool JoinRandomRoom() => Matchmake("JoinRandomRoom", null, null, true, false);
 
-        public static bool CreateRoom(string roomName, RoomOptions roomOptions = null, TypedLobby typedLobby = null) =>
+        public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) =>
             Matchmake("CreateRoom", roomName, roomOptions, false, true);
 
         public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) =>
@@ -201,7 +201,7 @@ namespace Photon.Pun
         // the other players (only data here) would follow through AutomaticallySyncScene
         public static void LoadLevel(string levelName) => SceneManager.LoadScene(levelName);
 
-        public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group = 0, object[] data = null)
+        public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group = 0)
         {
             if (room != null)
                 return Spawn(prefabName, position, rotation, localPlayer.ActorNumber, null);
@@ -238,7 +238,7 @@ namespace Photon.Pun
             }
             if (target == RpcTarget.Others)
                 return;
-            PhotonMessageInfo info = new PhotonMessageInfo(localPlayer, Time, view);
+            PhotonMessageInfo info = new PhotonMessageInfo(Time);
             if (target == RpcTarget.AllViaServer && !room.offline)
                 Deliver(room, () => view.Execute(methodName, args, info));
             else
@@ -253,9 +253,9 @@ namespace Photon.Pun
                 return false;
             }
             ReceiverGroup receivers = raiseEventOptions != null ? raiseEventOptions.Receivers : ReceiverGroup.Others;
-            if (receivers == ReceiverGroup.Others || (receivers == ReceiverGroup.MasterClient && !IsMasterClient))
+            if (receivers == ReceiverGroup.Others)
                 return true;
-            EventData data = new EventData { Code = eventCode, CustomData = eventContent, Sender = localPlayer.ActorNumber };
+            EventData data = new EventData { Code = eventCode };
             if (room.offline)
                 client.Receive(data);
             else

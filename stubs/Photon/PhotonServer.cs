@@ -174,7 +174,7 @@ namespace Photon.Pun
             return viewIds[0];
         }
 
-        // an RPC it sent, run on the local copy of the view (PhotonMessageInfo.Sender is that player)
+        // an RPC it sent, run on the local copy of the view
         public static void RemoteRpc(string nickName, int viewId, string methodName, params object[] args)
         {
             Player player = Remote(nickName, "send " + methodName);
@@ -186,7 +186,7 @@ namespace Photon.Pun
                     if (view == null)
                         Debug.LogWarning("Received RPC \"" + methodName + "\" for viewID " + viewId + " but this PhotonView does not exist!");
                     else
-                        view.Execute(methodName, args, new PhotonMessageInfo(player, sent, view));
+                        view.Execute(methodName, args, new PhotonMessageInfo(sent));
                 });
         }
 

@@ -28,15 +28,11 @@ namespace Photon.Pun
 
     public struct PhotonMessageInfo
     {
-        public readonly Player Sender;
-        public readonly PhotonView photonView;
         public readonly double SentServerTime;
 
-        public PhotonMessageInfo(Player sender, double sentServerTime, PhotonView view)
+        public PhotonMessageInfo(double sentServerTime)
         {
-            Sender = sender;
             SentServerTime = sentServerTime;
-            photonView = view;
         }
     }
 
@@ -49,13 +45,7 @@ namespace Photon.Pun
     {
         readonly Queue<object> data = new Queue<object>();
 
-        public PhotonStream(bool write)
-        {
-            IsWriting = write;
-        }
-
         public bool IsWriting { get; }
-        public bool IsReading => !IsWriting;
         public void SendNext(object obj) => data.Enqueue(obj);
         public object ReceiveNext() => data.Dequeue();
     }

@@ -20,8 +20,6 @@ namespace Photon.Realtime
         {
             return PhotonNetwork.SetProperties(room, this, propertiesToSet, expectedValues);
         }
-
-        public override string ToString() => "#" + ActorNumber.ToString("00") + " '" + NickName + "'";
     }
 
     public class Room
@@ -106,8 +104,7 @@ namespace Photon.Realtime
     public enum ReceiverGroup
     {
         Others,
-        All,
-        MasterClient
+        All
     }
 
     public class RaiseEventOptions
