@@ -15,7 +15,11 @@ namespace Photon.Pun
     {
         internal const short GameClosed = 32764, GameFull = 32765, NoRandomMatchFound = 32760;
 
-        public static Dictionary<string, int> Regions = DefaultRegions();    // region token -> ping in ms
+        static readonly Dictionary<string, int> regions = new Dictionary<string, int>    // region token -> ping in ms
+        {
+            { "asia", 190 }, { "au", 260 }, { "cae", 95 }, { "eu", 30 }, { "in", 150 }, { "jp", 230 }, { "kr", 220 },
+            { "ru", 60 }, { "rue", 110 }, { "sa", 200 }, { "us", 90 }, { "usw", 140 }, { "za", 170 }
+        };
         public static bool Available = true;                                 // false: connecting fails
         static readonly List<Room> rooms = new List<Room>();
         static List<Action> queue = new List<Action>();
@@ -31,17 +35,10 @@ namespace Photon.Pun
         {
         }
 
-        static Dictionary<string, int> DefaultRegions() => new Dictionary<string, int>
-        {
-            { "asia", 190 }, { "au", 260 }, { "cae", 95 }, { "eu", 30 }, { "in", 150 }, { "jp", 230 }, { "kr", 220 },
-            { "ru", 60 }, { "rue", 110 }, { "sa", 200 }, { "us", 90 }, { "usw", 140 }, { "za", 170 }
-        };
-
         static void Reset()
         {
             rooms.Clear();
             queue.Clear();
-            Regions = DefaultRegions();
             Available = true;
             createdRooms = 0;
             PhotonNetwork.ResetState();
@@ -71,11 +68,11 @@ namespace Photon.Pun
         internal static RegionHandler RegionList()
         {
             RegionHandler handler = new RegionHandler();
-            handler.EnabledRegions.AddRange(Regions.OrderBy(r => r.Key, StringComparer.Ordinal).Select(r => new Region { Code = r.Key, Ping = r.Value }));
+            handler.EnabledRegions.AddRange(regions.OrderBy(r => r.Key, StringComparer.Ordinal).Select(r => new Region { Code = r.Key, Ping = r.Value }));
             return handler;
         }
 
-        internal static int Ping(string region) => Regions.TryGetValue(region ?? "", out int ping) ? ping : 0;
+        internal static int Ping(string region) => regions.TryGetValue(region ?? "", out int ping) ? ping : 0;
 
         // the fixed region, or else the best one (kept in BestRegionSummaryInPreferences)
         internal static DisconnectCause Connect(string fixedRegion, out string region)
@@ -84,7 +81,7 @@ namespace Photon.Pun
             region = string.IsNullOrEmpty(fixedRegion) ? handler.BestRegion?.Code : fixedRegion;
             if (!Available)
                 return DisconnectCause.ExceptionOnConnect;
-            if (region == null || !Regions.ContainsKey(region))
+            if (region == null || !regions.ContainsKey(region))
                 return DisconnectCause.InvalidRegion;
             if (string.IsNullOrEmpty(fixedRegion))
                 PhotonNetwork.BestRegionSummaryInPreferences = handler.SummaryToCache;
