@@ -75,7 +75,7 @@ namespace Photon.Pun
                     return;
                 if (value && IsOnline)
                 {
-                    Debug.LogError("Can't start OFFLINE mode while connected!");
+                    Debug.LogError("OfflineMode stays off: the client is connected or connecting");
                     return;
                 }
                 if (!value)
@@ -90,7 +90,7 @@ namespace Photon.Pun
         {
             if (IsOnline)
             {
-                Debug.LogWarning("ConnectUsingSettings() failed. Can only connect while in state 'Disconnected'.");
+                Debug.LogWarning("ConnectUsingSettings: already connected or connecting");
                 return false;
             }
             OfflineMode = false;
@@ -146,8 +146,7 @@ namespace Photon.Pun
         {
             if (offlineMode ? room != null : !connected || room != null || joining)
             {
-                Debug.LogError(operation + " failed. " + (offlineMode ? "In offline mode you still have to leave a room to enter another."
-                    : "Client is not on the master server or not ready to call operations."));
+                Debug.LogError(operation + ": " + (offlineMode ? "already in the offline room" : "not connected, already in a room or still joining one"));
                 return false;
             }
             if (offlineMode)
@@ -172,7 +171,7 @@ namespace Photon.Pun
                 else if (found != null)
                     Enter(found, false);
                 else if (roomName != null && PhotonServer.FindRoom(roomName) != null)
-                    Debug.LogWarning("CreateRoom failed: a game with the id " + roomName + " already exists.");
+                    Debug.LogWarning("CreateRoom: there is a room named " + roomName + " already");
                 else
                     Enter(PhotonServer.CreateRoom(roomName, options), true);
             });
@@ -205,7 +204,7 @@ namespace Photon.Pun
         {
             if (room != null)
                 return Spawn(prefabName, position, rotation, localPlayer.ActorNumber, null);
-            Debug.LogError("Can not Instantiate before the client joined/created a room.");
+            Debug.LogError("Instantiate " + prefabName + ": not in a room");
             return null;
         }
 
@@ -233,7 +232,7 @@ namespace Photon.Pun
         {
             if (room == null)
             {
-                Debug.LogWarning("RPCs can only be sent in rooms. Call of \"" + methodName + "\" gets executed locally only, if at all.");
+                Debug.LogWarning("RPC " + methodName + " not sent: not in a room");
                 return;
             }
             if (target == RpcTarget.Others)
@@ -249,7 +248,7 @@ namespace Photon.Pun
         {
             if (room == null)
             {
-                Debug.LogWarning("RaiseEvent(" + eventCode + ") failed. Your event is not being sent! Check if your are in a Room");
+                Debug.LogWarning("RaiseEvent " + eventCode + " not sent: not in a room");
                 return false;
             }
             ReceiverGroup receivers = raiseEventOptions != null ? raiseEventOptions.Receivers : ReceiverGroup.Others;

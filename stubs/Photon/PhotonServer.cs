@@ -181,7 +181,7 @@ namespace Photon.Pun
                 {
                     PhotonView view = PhotonView.Find(viewId);
                     if (view == null)
-                        Debug.LogWarning("Received RPC \"" + methodName + "\" for viewID " + viewId + " but this PhotonView does not exist!");
+                        Debug.LogWarning("RPC " + methodName + " from " + nickName + " lost: no view " + viewId + " here");
                     else
                         view.Execute(methodName, args, new PhotonMessageInfo(sent));
                 });

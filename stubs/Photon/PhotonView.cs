@@ -162,7 +162,7 @@ namespace Photon.Pun
                 }
             }
             if (!found)
-                Debug.LogError("PhotonView with ID " + viewId + " has no [PunRPC] method \"" + methodName + "\" that takes " + args.Length + " argument(s)");
+                Debug.LogError("RPC " + methodName + ": view " + viewId + " has no [PunRPC] method of that name taking " + args.Length + " argument(s)");
         }
 
         // the arguments, with the PhotonMessageInfo appended where the method declares it last; null if they don't fit
