@@ -14,15 +14,10 @@ namespace ExitGames.Client.Photon
         {
         }
 
-        // as Photon's: a missing key reads as null
+        // a missing key reads as null (GetPlayerNumber and expected values count on it)
         public new object this[object key]
         {
-            get
-            {
-                object value;
-                TryGetValue(key, out value);
-                return value;
-            }
+            get { return ContainsKey(key) ? base[key] : null; }
             set { base[key] = value; }
         }
     }

@@ -114,21 +114,17 @@ namespace Photon.Pun
             }
         }
 
-        // actorNr * 1000 + n, n counting up from the last one given and skipping ids in use
+        // actorNr * 1000 + n (1-999): the first free n above the actor's last, else the lowest; so an id given out for an
+        // object that appears next frame is not given again meanwhile
         internal static int AllocateId(int actorNr)
         {
             lastIds.TryGetValue(actorNr, out int last);
-            for (int i = 1; i < 1000; i++)
-            {
-                int n = (last + i - 1) % 999 + 1;
-                int id = actorNr * 1000 + n;
-                if (Find(id) == null)
-                {
-                    lastIds[actorNr] = n;
-                    return id;
-                }
-            }
-            throw new InvalidOperationException("No free view id left for actor " + actorNr);
+            List<int> free = Enumerable.Range(1, 999).Where(n => Find(actorNr * 1000 + n) == null).ToList();
+            if (free.Count == 0)
+                throw new InvalidOperationException("Actor " + actorNr + " has all 999 view ids in use");
+            int next = free.Find(n => n > last);
+            lastIds[actorNr] = next > 0 ? next : free[0];
+            return actorNr * 1000 + lastIds[actorNr];
         }
 
         internal static void ResetIds()
