@@ -1,4 +1,4 @@
-// Stand-in for ExitGames.Client.Photon (Photon's client library): Hashtable, EventData, SendOptions.
+// Stand-in for ExitGames.Client.Photon (Photon's client library): Hashtable, EventData (its code only), SendOptions.
 // Not here: serialization, the protocol, peers; SendOptions change nothing.
 using System.Collections.Generic;
 
@@ -14,15 +14,10 @@ namespace ExitGames.Client.Photon
         {
         }
 
-        // as Photon's: a missing key reads as null
+        // a missing key reads as null (GetPlayerNumber and expected values count on it)
         public new object this[object key]
         {
-            get
-            {
-                object value;
-                TryGetValue(key, out value);
-                return value;
-            }
+            get { return ContainsKey(key) ? base[key] : null; }
             set { base[key] = value; }
         }
     }
@@ -30,13 +25,10 @@ namespace ExitGames.Client.Photon
     public class EventData
     {
         public byte Code;
-        public object CustomData;
-        public int Sender;
     }
 
     public struct SendOptions
     {
-        public static readonly SendOptions SendReliable = new SendOptions { Reliability = true };
-        public bool Reliability;
+        public static readonly SendOptions SendReliable = new SendOptions();
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for PUN 2's PhotonNetwork: offline mode, connecting to the in-process PhotonServer, matchmaking, properties,
-// Instantiate, RPCs, RaiseEvent, LoadLevel, time; online answers come next frame. Not here: lobbies, Destroy, reconnects,
-// pausing messages during a level load, destroying our own objects on leaving a room (the next scene load does).
+// Instantiate, RPCs, RaiseEvent (its code only), LoadLevel, time; online answers come next frame. Not here: lobbies, Destroy,
+// reconnects, pausing messages during a level load, destroying our own objects on leaving a room (the next scene load does).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -75,7 +75,7 @@ namespace Photon.Pun
                     return;
                 if (value && IsOnline)
                 {
-                    Debug.LogError("Can't start OFFLINE mode while connected!");
+                    Debug.LogError("OfflineMode stays off: the client is connected or connecting");
                     return;
                 }
                 if (!value)
@@ -90,7 +90,7 @@ namespace Photon.Pun
         {
             if (IsOnline)
             {
-                Debug.LogWarning("ConnectUsingSettings() failed. Can only connect while in state 'Disconnected'.");
+                Debug.LogWarning("ConnectUsingSettings: already connected or connecting");
                 return false;
             }
             OfflineMode = false;
@@ -136,7 +136,7 @@ namespace Photon.Pun
 
         public static bool JoinRandomRoom() => Matchmake("JoinRandomRoom", null, null, true, false);
 
-        public static bool CreateRoom(string roomName, RoomOptions roomOptions = null, TypedLobby typedLobby = null) =>
+        public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) =>
             Matchmake("CreateRoom", roomName, roomOptions, false, true);
 
         public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) =>
@@ -146,8 +146,7 @@ namespace Photon.Pun
         {
             if (offlineMode ? room != null : !connected || room != null || joining)
             {
-                Debug.LogError(operation + " failed. " + (offlineMode ? "In offline mode you still have to leave a room to enter another."
-                    : "Client is not on the master server or not ready to call operations."));
+                Debug.LogError(operation + ": " + (offlineMode ? "already in the offline room" : "not connected, already in a room or still joining one"));
                 return false;
             }
             if (offlineMode)
@@ -172,7 +171,7 @@ namespace Photon.Pun
                 else if (found != null)
                     Enter(found, false);
                 else if (roomName != null && PhotonServer.FindRoom(roomName) != null)
-                    Debug.LogWarning("CreateRoom failed: a game with the id " + roomName + " already exists.");
+                    Debug.LogWarning("CreateRoom: there is a room named " + roomName + " already");
                 else
                     Enter(PhotonServer.CreateRoom(roomName, options), true);
             });
@@ -201,11 +200,11 @@ namespace Photon.Pun
         // the other players (only data here) would follow through AutomaticallySyncScene
         public static void LoadLevel(string levelName) => SceneManager.LoadScene(levelName);
 
-        public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group = 0, object[] data = null)
+        public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group = 0)
         {
             if (room != null)
                 return Spawn(prefabName, position, rotation, localPlayer.ActorNumber, null);
-            Debug.LogError("Can not Instantiate before the client joined/created a room.");
+            Debug.LogError("Instantiate " + prefabName + ": not in a room");
             return null;
         }
 
@@ -233,12 +232,12 @@ namespace Photon.Pun
         {
             if (room == null)
             {
-                Debug.LogWarning("RPCs can only be sent in rooms. Call of \"" + methodName + "\" gets executed locally only, if at all.");
+                Debug.LogWarning("RPC " + methodName + " not sent: not in a room");
                 return;
             }
             if (target == RpcTarget.Others)
                 return;
-            PhotonMessageInfo info = new PhotonMessageInfo(localPlayer, Time, view);
+            PhotonMessageInfo info = new PhotonMessageInfo(Time);
             if (target == RpcTarget.AllViaServer && !room.offline)
                 Deliver(room, () => view.Execute(methodName, args, info));
             else
@@ -249,13 +248,13 @@ namespace Photon.Pun
         {
             if (room == null)
             {
-                Debug.LogWarning("RaiseEvent(" + eventCode + ") failed. Your event is not being sent! Check if your are in a Room");
+                Debug.LogWarning("RaiseEvent " + eventCode + " not sent: not in a room");
                 return false;
             }
             ReceiverGroup receivers = raiseEventOptions != null ? raiseEventOptions.Receivers : ReceiverGroup.Others;
-            if (receivers == ReceiverGroup.Others || (receivers == ReceiverGroup.MasterClient && !IsMasterClient))
+            if (receivers == ReceiverGroup.Others)
                 return true;
-            EventData data = new EventData { Code = eventCode, CustomData = eventContent, Sender = localPlayer.ActorNumber };
+            EventData data = new EventData { Code = eventCode };
             if (room.offline)
                 client.Receive(data);
             else

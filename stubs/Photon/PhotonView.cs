@@ -28,15 +28,11 @@ namespace Photon.Pun
 
     public struct PhotonMessageInfo
     {
-        public readonly Player Sender;
-        public readonly PhotonView photonView;
         public readonly double SentServerTime;
 
-        public PhotonMessageInfo(Player sender, double sentServerTime, PhotonView view)
+        public PhotonMessageInfo(double sentServerTime)
         {
-            Sender = sender;
             SentServerTime = sentServerTime;
-            photonView = view;
         }
     }
 
@@ -49,13 +45,7 @@ namespace Photon.Pun
     {
         readonly Queue<object> data = new Queue<object>();
 
-        public PhotonStream(bool write)
-        {
-            IsWriting = write;
-        }
-
         public bool IsWriting { get; }
-        public bool IsReading => !IsWriting;
         public void SendNext(object obj) => data.Enqueue(obj);
         public object ReceiveNext() => data.Dequeue();
     }
@@ -124,21 +114,17 @@ namespace Photon.Pun
             }
         }
 
-        // actorNr * 1000 + n, n counting up from the last one given and skipping ids in use
+        // actorNr * 1000 + n (1-999): the first free n above the actor's last, else the lowest; so an id given out for an
+        // object that appears next frame is not given again meanwhile
         internal static int AllocateId(int actorNr)
         {
             lastIds.TryGetValue(actorNr, out int last);
-            for (int i = 1; i < 1000; i++)
-            {
-                int n = (last + i - 1) % 999 + 1;
-                int id = actorNr * 1000 + n;
-                if (Find(id) == null)
-                {
-                    lastIds[actorNr] = n;
-                    return id;
-                }
-            }
-            throw new InvalidOperationException("No free view id left for actor " + actorNr);
+            List<int> free = Enumerable.Range(1, 999).Where(n => Find(actorNr * 1000 + n) == null).ToList();
+            if (free.Count == 0)
+                throw new InvalidOperationException("Actor " + actorNr + " has all 999 view ids in use");
+            int next = free.Find(n => n > last);
+            lastIds[actorNr] = next > 0 ? next : free[0];
+            return actorNr * 1000 + lastIds[actorNr];
         }
 
         internal static void ResetIds()
@@ -172,7 +158,7 @@ namespace Photon.Pun
                 }
             }
             if (!found)
-                Debug.LogError("PhotonView with ID " + viewId + " has no [PunRPC] method \"" + methodName + "\" that takes " + args.Length + " argument(s)");
+                Debug.LogError("RPC " + methodName + ": view " + viewId + " has no [PunRPC] method of that name taking " + args.Length + " argument(s)");
         }
 
         // the arguments, with the PhotonMessageInfo appended where the method declares it last; null if they don't fit
