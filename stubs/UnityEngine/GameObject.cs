@@ -7,8 +7,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
@@ -20,8 +18,6 @@ namespace UnityEngine
         public int layer;
         public Transform transform { get; private set; }
         public GameObject gameObject => this;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name, params Type[] components)
         {
@@ -85,7 +81,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
-        public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.Subtree(includeInactive).SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
@@ -101,7 +96,7 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessage(string methodName, object value)
         {
             foreach (MonoBehaviour behaviour in components.OfType<MonoBehaviour>().ToList())
             {
@@ -109,8 +104,6 @@ namespace UnityEngine
                     Engine.Call(behaviour, methodName, value);
             }
         }
-
-        public bool CompareTag(string otherTag) => tag == otherTag;
     }
 
     public class Component : Object
@@ -127,20 +120,16 @@ namespace UnityEngine
 
         public GameObject gameObject => owner;
         public Transform transform => owner.transform;
-        public string tag { get { return owner.tag; } set { owner.tag = value; } }
         public override string name { get { return owner.name; } set { owner.name = value; } }
 
         internal virtual void OnEngineAwake() { }
         internal virtual void OnEngineDestroy() { }
 
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public Component GetComponent(Type type) => owner.GetComponent(type);
         public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
-        public bool CompareTag(string otherTag) => owner.tag == otherTag;
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => owner.SendMessage(methodName, value, options);
     }
 
     public class Behaviour : Component
@@ -171,7 +160,7 @@ namespace UnityEngine
         {
             if (!gameObject.IsLive)
             {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
+                Debug.LogError("StartCoroutine: " + name + " is not active, so the coroutine does not run");
                 return null;
             }
             var coroutine = new Coroutine(this, routine);
@@ -184,12 +173,6 @@ namespace UnityEngine
         {
             if (routine != null)
                 routine.done = true;
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine coroutine in Engine.coroutines.Where(c => c.owner == this))
-                coroutine.done = true;
         }
     }
 

@@ -23,7 +23,6 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => o != null;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name;
@@ -36,7 +35,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => Cloner.Clone(original, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Cloner.Clone(original, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, position, rotation);
     }
 
     public class ScriptableObject : Object

@@ -298,9 +298,9 @@ namespace UnityEngine
         static void Deliver(Collider c, string message, object arg)
         {
             if (c.gameObject.IsLive)
-                c.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+                c.gameObject.SendMessage(message, arg);
             if (c.body != null && !ReferenceEquals(c.body.gameObject, c.gameObject) && c.body.gameObject.IsLive)
-                c.body.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+                c.body.gameObject.SendMessage(message, arg);
         }
     }
 }
