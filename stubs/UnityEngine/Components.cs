@@ -1,5 +1,5 @@
-// Stand-ins for UnityEngine's rendering and audio components and assets: they keep their state and draw or play
-// nothing. An AudioSource counts as playing for its clip's length (in unscaled time); an AudioMixer keeps its
+// Stand-ins for UnityEngine's rendering and audio components and assets: they keep their state (a Texture2D or Sprite
+// has none) and draw or play nothing. An AudioSource counts as playing for its clip's length (in unscaled time); an AudioMixer keeps its
 // exposed floats. AnimationCurve only holds EaseInOut curves.
 using System;
 using System.Collections.Generic;
@@ -37,21 +37,16 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
     }
 
     public class Texture2D : Object
     {
-        public int width, height;
-
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite();
     }
 
     public class AudioClip : Object
@@ -80,7 +75,6 @@ namespace UnityEngine
 
         public void Play() => PlayDelayed(0f);
         public void PlayDelayed(float delay) => playStart = Time.unscaledTime + delay;
-        public void Stop() => playStart = -1f;
     }
 
     [Serializable]
