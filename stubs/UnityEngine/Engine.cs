@@ -87,13 +87,8 @@ namespace UnityEngine
 
         sealed class Scope : IDisposable
         {
-            bool disposed;
-
             public void Dispose()
             {
-                if (disposed)
-                    return;
-                disposed = true;
                 if (--deferDepth == 0)
                 {
                     foreach (Component c in components.ToList())
@@ -262,7 +257,7 @@ namespace UnityEngine
         public static void LoadScene(int buildIndex)
         {
             if (buildIndex < 0 || buildIndex >= scenes.Count)
-                Debug.LogError("Scene with build index " + buildIndex + " couldn't be loaded because it has not been added to the build settings");
+                Debug.LogError("LoadScene: no scene has the build index " + buildIndex);
             else
                 pendingScene = buildIndex;
         }

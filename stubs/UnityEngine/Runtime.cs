@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static float frameDelta, fixedStepStart;
+        static float frameDelta;
         static bool inFixed;
 
         public static float timeScale = 1f;
@@ -18,15 +18,13 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float fixedTime { get; private set; }
         public static float timeSinceLevelLoad { get; internal set; }
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static float deltaTime => inFixed ? fixedDeltaTime : frameDelta;
 
         internal static void Reset()
         {
-            time = unscaledTime = unscaledDeltaTime = fixedTime = timeSinceLevelLoad = frameDelta = 0f;
+            time = unscaledTime = unscaledDeltaTime = timeSinceLevelLoad = frameDelta = 0f;
             frameCount = 0;
             timeScale = 1f;
             fixedDeltaTime = 0.02f;
@@ -43,12 +41,7 @@ namespace UnityEngine
             timeSinceLevelLoad += frameDelta;
         }
 
-        internal static void BeginFixed()
-        {
-            inFixed = true;
-            fixedTime += fixedDeltaTime;
-        }
-
+        internal static void BeginFixed() => inFixed = true;
         internal static void EndFixed() => inFixed = false;
     }
 
@@ -170,27 +163,24 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object => Engine.LoadResource(path) as T;
     }
 
-    // kept in a text file (one "key<TAB>type<TAB>value" line each), written on every change
+    // strings only, kept in a text file (one "key<TAB>value" line each), written on every change
     public static class PlayerPrefs
     {
         public static string FilePath = Environment.GetEnvironmentVariable("POUNCE_PLAYERPREFS")
             ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".pounce-playerprefs");
-        static Dictionary<string, object> values;
+        static Dictionary<string, string> values;
 
-        static Dictionary<string, object> Values
+        static Dictionary<string, string> Values
         {
             get
             {
                 if (values == null)
                 {
-                    values = new Dictionary<string, object>();
+                    values = new Dictionary<string, string>();
                     if (File.Exists(FilePath))
                     {
-                        foreach (string[] parts in File.ReadAllLines(FilePath).Select(l => l.Split('\t')).Where(p => p.Length == 3))
-                        {
-                            string text = parts[2].Replace("\\n", "\n").Replace("\\t", "\t");
-                            values[parts[0]] = parts[1] == "i" ? int.Parse(text) : parts[1] == "f" ? float.Parse(text, System.Globalization.CultureInfo.InvariantCulture) : (object)text;
-                        }
+                        foreach (string[] parts in File.ReadAllLines(FilePath).Select(l => l.Split('\t')).Where(p => p.Length == 2))
+                            values[parts[0]] = parts[1].Replace("\\n", "\n").Replace("\\t", "\t");
                     }
                 }
                 return values;
@@ -199,26 +189,20 @@ namespace UnityEngine
 
         internal static void Reload() => values = null;
 
-        static void Set(string key, object value)
+        public static void Save()
+        {
+            File.WriteAllLines(FilePath, Values.Select(p => p.Key + "\t" + p.Value.Replace("\n", "\\n").Replace("\t", "\\t")));
+        }
+
+        public static bool HasKey(string key) => Values.ContainsKey(key);
+
+        public static void SetString(string key, string value)
         {
             Values[key] = value;
             Save();
         }
 
-        public static void Save()
-        {
-            File.WriteAllLines(FilePath, Values.Select(p => p.Key + "\t" + (p.Value is int ? "i" : p.Value is float ? "f" : "s") + "\t"
-                + Convert.ToString(p.Value, System.Globalization.CultureInfo.InvariantCulture).Replace("\n", "\\n").Replace("\t", "\\t")));
-        }
-
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteAll() { Values.Clear(); Save(); }
-        public static void SetString(string key, string value) => Set(key, value);
-        public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
-        public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
-        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
+        public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out string value) ? value : defaultValue;
     }
 }
 
@@ -242,7 +226,7 @@ namespace UnityEngine.SceneManagement
         {
             int index = Engine.SceneIndex(sceneName);
             if (index < 0)
-                Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
+                Debug.LogError("LoadScene: no scene named " + sceneName + " is registered");
             else
                 Engine.LoadScene(index);
         }
