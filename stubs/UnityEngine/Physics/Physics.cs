@@ -25,23 +25,11 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
-        public float distance { get; internal set; }
     }
 
-    [Serializable]
-    public struct LayerMask
+    public static class LayerMask
     {
         static readonly string[] names = new string[32];
-        int mask;
-
-        public int value
-        {
-            get { return mask; }
-            set { mask = value; }
-        }
-
-        public static implicit operator int(LayerMask layerMask) => layerMask.mask;
-        public static implicit operator LayerMask(int value) => new LayerMask { mask = value };
 
         static LayerMask()
         {
@@ -62,7 +50,6 @@ namespace UnityEngine
         // Host: names a project layer (Unity's user layers are 8 to 31).
         public static void SetLayerName(int layer, string name) => names[layer] = name;
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
 
         public static int GetMask(params string[] layerNames)
@@ -89,13 +76,7 @@ namespace UnityEngine
 
         static Physics() => PhysicsWorld.Hook();
 
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
-        {
-            if (ignore)
-                PhysicsWorld.ignoredPairs.Add(new ColliderPair(collider1, collider2));
-            else
-                PhysicsWorld.ignoredPairs.Remove(new ColliderPair(collider1, collider2));
-        }
+        public static void IgnoreCollision(Collider collider1, Collider collider2) => PhysicsWorld.ignoredPairs.Add(new ColliderPair(collider1, collider2));
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
         {
@@ -116,7 +97,7 @@ namespace UnityEngine
             {
                 float t = c.Raycast(ray.origin, dir, out Vector3 normal);
                 if (t >= 0f && t <= maxDistance)
-                    hits.Add(new RaycastHit { collider = c, point = ray.origin + dir * t, normal = normal, distance = t });
+                    hits.Add(new RaycastHit { collider = c, point = ray.origin + dir * t, normal = normal });
             }
             return hits.ToArray();
         }

@@ -31,7 +31,7 @@ namespace UnityEngine
         {
             public ColliderPair pair; // each collider's body stays as the last step saw it
             public bool trigger;
-            public Vector3 point, normal, velocity; // normal from b to a; velocity is b's minus a's
+            public Vector3 point, velocity; // velocity is b's minus a's
         }
 
         static bool hooked;
@@ -253,14 +253,14 @@ namespace UnityEngine
             touching.Clear();
             foreach (ColliderPair p in pairs)
             {
-                Penetration(p.a, p.b, 0, out Vector3 n, out float depth);
+                Penetration(p.a, p.b, 0, out _, out float depth);
                 bool trigger = p.a.isTrigger || p.b.isTrigger;
                 if (depth <= -Margin)
                     continue;
                 if (contacts.TryGetValue(p, out Contact old) && old.trigger == trigger)
                     touching[p] = old;
                 else
-                    touching[p] = new Contact { pair = p, trigger = trigger, normal = n, point = p.b.ClosestPoint(p.a.wc),
+                    touching[p] = new Contact { pair = p, trigger = trigger, point = p.b.ClosestPoint(p.a.wc),
                         velocity = (p.b.body != null ? p.b.body.stepVelocity : Vector3.zero) - (p.a.body != null ? p.a.body.stepVelocity : Vector3.zero) };
             }
             var before = contacts;
@@ -282,16 +282,16 @@ namespace UnityEngine
         {
             string message = (c.trigger ? "OnTrigger" : "OnCollision") + (enter ? "Enter" : "Exit");
             Collider a = c.pair.a, b = c.pair.b;
-            Deliver(a, message, c.trigger ? b : MakeCollision(b, c.velocity, c.point, c.normal, enter));
-            Deliver(b, message, c.trigger ? a : MakeCollision(a, -c.velocity, c.point, -c.normal, enter));
+            Deliver(a, message, c.trigger ? b : MakeCollision(b, c.velocity, c.point, enter));
+            Deliver(b, message, c.trigger ? a : MakeCollision(a, -c.velocity, c.point, enter));
         }
 
-        static object MakeCollision(Collider other, Vector3 velocity, Vector3 point, Vector3 normal, bool enter)
+        static object MakeCollision(Collider other, Vector3 velocity, Vector3 point, bool enter)
         {
             return new Collision
             {
-                collider = other, rigidbody = other.body, gameObject = (other.body ?? (Component)other).gameObject, relativeVelocity = velocity,
-                contacts = enter ? new[] { new ContactPoint { point = point, normal = normal, otherCollider = other } } : new ContactPoint[0]
+                collider = other, gameObject = (other.body ?? (Component)other).gameObject, relativeVelocity = velocity,
+                contacts = enter ? new[] { new ContactPoint { point = point } } : new ContactPoint[0]
             };
         }
 
