@@ -1,40 +1,31 @@
 // Stand-in for Unity's EventSystem (UnityEngine.EventSystems): EventSystem.current (the most recently enabled one),
-// the selection with OnSelect/OnDeselect sent to enabled handlers, and a StandaloneInputModule that, on the
-// EventSystem's object, moves the selection with Up/Down to the previous/next active Selectable sibling (when
-// sendNavigationEvents) and submits the selection on Return. Unlike Unity's, submit is not gated by
-// sendNavigationEvents. No raycasts, pointer/mouse/gamepad input, axes, repeat delay, or spatial navigation.
+// the selection (OnDeselect sent to the old object's handlers, OnSelect to the new one's), and a
+// StandaloneInputModule that, on the EventSystem's object, moves the selection with Up/Down to the previous/next
+// active Selectable sibling (when sendNavigationEvents) and submits the selection on Return. Unlike Unity's, submit
+// is not gated by sendNavigationEvents. No raycasts, pointer/mouse/gamepad input, axes, repeat delay, or spatial
+// navigation.
 using System.Collections.Generic;
 using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
 {
-    public interface IEventSystemHandler
-    {
-    }
-
-    public interface ISelectHandler : IEventSystemHandler
+    public interface ISelectHandler
     {
         void OnSelect(BaseEventData eventData);
     }
 
-    public interface IDeselectHandler : IEventSystemHandler
+    public interface IDeselectHandler
     {
         void OnDeselect(BaseEventData eventData);
     }
 
-    public interface ISubmitHandler : IEventSystemHandler
+    public interface ISubmitHandler
     {
         void OnSubmit(BaseEventData eventData);
     }
 
     public class BaseEventData
     {
-        private readonly EventSystem eventSystem;
-
-        public BaseEventData(EventSystem eventSystem)
-        {
-            this.eventSystem = eventSystem;
-        }
     }
 
     public class EventSystem : MonoBehaviour
@@ -44,7 +35,6 @@ namespace UnityEngine.EventSystems
 
         public bool sendNavigationEvents = true;
         [System.NonSerialized] private GameObject selected;
-        [System.NonSerialized] private bool selecting;
 
         public static EventSystem current
         {
@@ -58,57 +48,22 @@ namespace UnityEngine.EventSystems
 
         public void SetSelectedGameObject(GameObject selected)
         {
-            SetSelectedGameObject(selected, new BaseEventData(this));
-        }
-
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
-        {
-            if (selecting)
+            BaseEventData data = new BaseEventData();
+            foreach (IDeselectHandler handler in Handlers<IDeselectHandler>(this.selected))
             {
-                Debug.LogError("Attempting to select " + selected + " while already selecting an object.");
-                return;
+                handler.OnDeselect(data);
             }
-            if (selected == this.selected)
+            this.selected = selected;
+            foreach (ISelectHandler handler in Handlers<ISelectHandler>(selected))
             {
-                return;
-            }
-            selecting = true;
-            try
-            {
-                Execute<IDeselectHandler>(this.selected, h => h.OnDeselect(pointer));
-                this.selected = selected;
-                Execute<ISelectHandler>(selected, h => h.OnSelect(pointer));
-            }
-            finally
-            {
-                selecting = false;
+                handler.OnSelect(data);
             }
         }
 
-        // Sends to every enabled component of an active object that implements T, as Unity's ExecuteEvents does.
-        internal static void Execute<T>(GameObject target, System.Action<T> call) where T : class
+        // the components of the object that handle T (none without an object)
+        internal static T[] Handlers<T>(GameObject target)
         {
-            if (target == null || !target.activeInHierarchy)
-            {
-                return;
-            }
-            foreach (Component component in target.GetComponents<Component>())
-            {
-                T handler = component as T;
-                Behaviour behaviour = component as Behaviour;
-                if (handler == null || (behaviour != null && !behaviour.isActiveAndEnabled))
-                {
-                    continue;
-                }
-                try
-                {
-                    call(handler);
-                }
-                catch (System.Exception e)
-                {
-                    Debug.LogException(e);
-                }
-            }
+            return target != null ? target.GetComponents<T>() : new T[0];
         }
 
         protected virtual void OnEnable()
@@ -178,8 +133,11 @@ namespace UnityEngine.EventSystems
             }
             if (Input.GetKeyDown(KeyCode.Return))
             {
-                BaseEventData data = new BaseEventData(system);
-                EventSystem.Execute<ISubmitHandler>(selected, h => h.OnSubmit(data));
+                BaseEventData data = new BaseEventData();
+                foreach (ISubmitHandler handler in EventSystem.Handlers<ISubmitHandler>(selected))
+                {
+                    handler.OnSubmit(data);
+                }
             }
         }
 
