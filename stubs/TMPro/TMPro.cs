@@ -21,17 +21,17 @@ namespace TMPro
     public class TMP_InputField : Selectable
     {
         public TMP_Text textComponent;
-        [SerializeField] private string m_Text = "";
+        private string content = "";
 
         public string text
         {
-            get { return m_Text; }
+            get { return content; }
             set
             {
-                m_Text = value ?? "";
+                content = value ?? "";
                 if (textComponent != null)
                 {
-                    textComponent.text = m_Text;
+                    textComponent.text = content;
                 }
             }
         }

@@ -55,7 +55,8 @@ namespace UnityEngine
 
         public static bool IsEngineType(Type t) => t.Assembly == engine;
 
-        // fields that Unity serializes (for engine types: every field not marked [NonSerialized])
+        // the fields Unity serializes: a script's public ones of a serializable type (no script has a private field marked
+        // to be serialized), and every field of a stand-in not marked [NonSerialized]
         public static FieldInfo[] Fields(Type type)
         {
             if (fieldCache.TryGetValue(type, out FieldInfo[] cached))
@@ -67,7 +68,7 @@ namespace UnityEngine
                 {
                     if (f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly)
                         continue;
-                    if (IsEngineType(t) || ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && IsSerializable(f.FieldType)))
+                    if (IsEngineType(t) || (f.IsPublic && IsSerializable(f.FieldType)))
                         list.Add(f);
                 }
             }
@@ -210,9 +211,6 @@ namespace UnityEngine
             return copy;
         }
     }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public class SerializeField : Attribute { }
 
     [AttributeUsage(AttributeTargets.Field)]
     public class HideInInspector : Attribute { }

@@ -46,26 +46,27 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        [SerializeField] private float m_MinValue = 0f;
-        [SerializeField] private float m_MaxValue = 1f;
-        [SerializeField] private float m_Value;
+        // copied by Instantiate though private, as every field of a stand-in not marked [NonSerialized]
+        private float min = 0f;
+        private float max = 1f;
+        private float current;
 
         public float minValue
         {
-            get { return m_MinValue; }
-            set { m_MinValue = value; this.value = m_Value; }
+            get { return min; }
+            set { min = value; this.value = current; }
         }
 
         public float maxValue
         {
-            get { return m_MaxValue; }
-            set { m_MaxValue = value; this.value = m_Value; }
+            get { return max; }
+            set { max = value; this.value = current; }
         }
 
         public float value
         {
-            get { return m_Value; }
-            set { m_Value = Mathf.Clamp(value, m_MinValue, m_MaxValue); }
+            get { return current; }
+            set { current = Mathf.Clamp(value, min, max); }
         }
     }
 

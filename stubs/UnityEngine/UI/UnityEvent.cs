@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEvent (UnityEngine.Events): runtime listeners added, removed and invoked in order.
+// Stand-in for Unity's UnityEvent (UnityEngine.Events): runtime listeners added and invoked in order.
 // It has no persistent (inspector) listeners and no generic UnityEvent<T> variants.
 using System.Collections.Generic;
 
@@ -19,14 +19,6 @@ namespace UnityEngine.Events
                 calls = new List<UnityAction>();
             }
             calls.Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            if (calls != null)
-            {
-                calls.Remove(call);
-            }
         }
 
         public void Invoke()
