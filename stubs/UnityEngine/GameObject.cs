@@ -17,7 +17,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
         public Transform transform { get; private set; }
-        public GameObject gameObject => this;
 
         public GameObject(string name, params Type[] components)
         {
@@ -82,7 +81,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.Subtree(includeInactive).SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
 
         public T GetComponentInParent<T>()
@@ -127,7 +126,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() => owner.GetComponent<T>();
         public T[] GetComponents<T>() => owner.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
+        public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
     }
@@ -176,21 +175,19 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction { }
-
-    public class WaitForSeconds : YieldInstruction
+    public class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public class WaitForSecondsRealtime : YieldInstruction
+    public class WaitForSecondsRealtime
     {
         internal readonly float seconds;
         public WaitForSecondsRealtime(float time) { seconds = time; }
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();

@@ -14,11 +14,7 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
-        public Transform parent
-        {
-            get { return parentTransform; }
-            set { SetParent(value, true); }
-        }
+        public Transform parent => parentTransform;
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {
@@ -66,12 +62,10 @@ namespace UnityEngine
             set { localRotation = parentTransform != null ? Quaternion.Inverse(parentTransform.rotation) * value : value; }
         }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+        public Vector3 eulerAngles => rotation.eulerAngles;
+        public Vector3 localEulerAngles => localRotation.eulerAngles;
         public Vector3 lossyScale => parentTransform != null ? Vector3.Scale(parentTransform.lossyScale, localScale) : localScale;
         public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 point)
         {
