@@ -241,9 +241,9 @@ namespace DG.Tweening
             return tween;
         }
 
-        public static T SetRelative<T>(this T tween, bool isRelative = true) where T : Tween
+        public static T SetRelative<T>(this T tween) where T : Tween
         {
-            tween.isRelative = isRelative;
+            tween.isRelative = true;
             return tween;
         }
 
@@ -293,7 +293,7 @@ namespace DG.Tweening
             return Vector(target, () => target.localScale, v => target.localScale = v, endValue, duration);
         }
 
-        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
+        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
         {
             return Vector(target, () => target.localPosition, v => target.localPosition = v, endValue, duration);
         }
