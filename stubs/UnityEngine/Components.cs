@@ -1,6 +1,6 @@
 // Stand-ins for UnityEngine's rendering and audio components and assets: they keep their state (a Texture2D or Sprite
-// has none) and draw or play nothing. An AudioSource counts as playing for its clip's length (in unscaled time); an AudioMixer keeps its
-// exposed floats. AnimationCurve only holds EaseInOut curves.
+// has none) and draw or play nothing. An AudioSource counts as playing for its clip's length (in unscaled time); an
+// AudioMixer keeps its exposed floats. AnimationCurve only holds EaseInOut curves.
 using System;
 using System.Collections.Generic;
 

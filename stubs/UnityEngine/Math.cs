@@ -56,7 +56,7 @@ namespace UnityEngine
         public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
         public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
 
-        // the angle in degrees between from and to (0 if either is zero), negative when the turn is clockwise about axis
+        // the angle in degrees between from and to (0 if either is zero), negative if the turn is clockwise about axis
         public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
         {
             float lengths = Mathf.Sqrt(from.sqrMagnitude * to.sqrMagnitude);

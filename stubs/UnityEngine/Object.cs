@@ -55,8 +55,8 @@ namespace UnityEngine
 
         public static bool IsEngineType(Type t) => t.Assembly == engine;
 
-        // the fields Unity serializes: a script's public ones of a serializable type (no script has a private field marked
-        // to be serialized), and every field of a stand-in not marked [NonSerialized]
+        // the fields Unity serializes: a script's public ones of a serializable type (no script marks a private one to be
+        // serialized), and every field of a stand-in not marked [NonSerialized]
         public static FieldInfo[] Fields(Type type)
         {
             if (fieldCache.TryGetValue(type, out FieldInfo[] cached))
