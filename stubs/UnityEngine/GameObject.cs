@@ -7,8 +7,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
@@ -19,9 +17,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
         public Transform transform { get; private set; }
-        public GameObject gameObject => this;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name, params Type[] components)
         {
@@ -85,9 +80,8 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
-        public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.Subtree(includeInactive).SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
 
         public T GetComponentInParent<T>()
@@ -101,7 +95,7 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessage(string methodName, object value)
         {
             foreach (MonoBehaviour behaviour in components.OfType<MonoBehaviour>().ToList())
             {
@@ -109,8 +103,6 @@ namespace UnityEngine
                     Engine.Call(behaviour, methodName, value);
             }
         }
-
-        public bool CompareTag(string otherTag) => tag == otherTag;
     }
 
     public class Component : Object
@@ -127,20 +119,16 @@ namespace UnityEngine
 
         public GameObject gameObject => owner;
         public Transform transform => owner.transform;
-        public string tag { get { return owner.tag; } set { owner.tag = value; } }
         public override string name { get { return owner.name; } set { owner.name = value; } }
 
         internal virtual void OnEngineAwake() { }
         internal virtual void OnEngineDestroy() { }
 
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public Component GetComponent(Type type) => owner.GetComponent(type);
         public T[] GetComponents<T>() => owner.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
+        public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
-        public bool CompareTag(string otherTag) => owner.tag == otherTag;
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => owner.SendMessage(methodName, value, options);
     }
 
     public class Behaviour : Component
@@ -171,7 +159,7 @@ namespace UnityEngine
         {
             if (!gameObject.IsLive)
             {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
+                Debug.LogError("StartCoroutine: " + name + " is not active, so the coroutine does not run");
                 return null;
             }
             var coroutine = new Coroutine(this, routine);
@@ -185,29 +173,21 @@ namespace UnityEngine
             if (routine != null)
                 routine.done = true;
         }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine coroutine in Engine.coroutines.Where(c => c.owner == this))
-                coroutine.done = true;
-        }
     }
 
-    public class YieldInstruction { }
-
-    public class WaitForSeconds : YieldInstruction
+    public class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public class WaitForSecondsRealtime : YieldInstruction
+    public class WaitForSecondsRealtime
     {
         internal readonly float seconds;
         public WaitForSecondsRealtime(float time) { seconds = time; }
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();

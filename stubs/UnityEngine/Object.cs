@@ -23,7 +23,6 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => o != null;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name;
@@ -36,7 +35,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => Cloner.Clone(original, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Cloner.Clone(original, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, position, rotation);
     }
 
     public class ScriptableObject : Object
@@ -57,7 +55,8 @@ namespace UnityEngine
 
         public static bool IsEngineType(Type t) => t.Assembly == engine;
 
-        // fields that Unity serializes (for engine types: every field not marked [NonSerialized])
+        // the fields Unity serializes: a script's public ones of a serializable type (no script marks a private one to be
+        // serialized), and every field of a stand-in not marked [NonSerialized]
         public static FieldInfo[] Fields(Type type)
         {
             if (fieldCache.TryGetValue(type, out FieldInfo[] cached))
@@ -69,7 +68,7 @@ namespace UnityEngine
                 {
                     if (f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly)
                         continue;
-                    if (IsEngineType(t) || ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && IsSerializable(f.FieldType)))
+                    if (IsEngineType(t) || (f.IsPublic && IsSerializable(f.FieldType)))
                         list.Add(f);
                 }
             }
@@ -212,9 +211,6 @@ namespace UnityEngine
             return copy;
         }
     }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public class SerializeField : Attribute { }
 
     [AttributeUsage(AttributeTargets.Field)]
     public class HideInInspector : Attribute { }
