@@ -1,6 +1,7 @@
 // Stand-in for PUN 2's PhotonNetwork: offline mode, connecting to the in-process PhotonServer, matchmaking, properties,
-// Instantiate, RPCs, RaiseEvent (its code only), LoadLevel, time; online answers come next frame. Not here: lobbies, Destroy,
-// reconnects, pausing messages during a level load, destroying our own objects on leaving a room (the next scene load does).
+// Instantiate, RPCs, RaiseEvent (its code only), LoadLevel, time; online answers come next frame. Not here: lobbies,
+// Destroy, reconnects, pausing messages during a level load, destroying our own objects on leaving a room (the next
+// scene load does).
 using System;
 using System.Collections.Generic;
 using System.Linq;
