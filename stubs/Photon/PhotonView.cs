@@ -119,12 +119,12 @@ namespace Photon.Pun
         internal static int AllocateId(int actorNr)
         {
             lastIds.TryGetValue(actorNr, out int last);
-            List<int> free = Enumerable.Range(1, 999).Where(n => Find(actorNr * 1000 + n) == null).ToList();
-            if (free.Count == 0)
+            IEnumerable<int> order = Enumerable.Range(last + 1, 999 - last).Concat(Enumerable.Range(1, last));
+            int next = order.FirstOrDefault(n => Find(actorNr * 1000 + n) == null);
+            if (next == 0)
                 throw new InvalidOperationException("Actor " + actorNr + " has all 999 view ids in use");
-            int next = free.Find(n => n > last);
-            lastIds[actorNr] = next > 0 ? next : free[0];
-            return actorNr * 1000 + lastIds[actorNr];
+            lastIds[actorNr] = next;
+            return actorNr * 1000 + next;
         }
 
         internal static void ResetIds()
