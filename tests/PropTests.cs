@@ -106,6 +106,13 @@ namespace Pounce.Tests
             Assert.Same(music, MusicPlayer.MusicPlayerAudioSource);
             Assert.True(music.isPlaying && music.volume == 0.6f);
             Assert.Single(Object.FindObjectsOfType<AudioSource>(), a => a.name == "_MusicPlayerAudioSource");
+
+            // a sound played late, and slowed, keeps its object till it has played to its end
+            var playing = Object.FindObjectsOfType<AudioSource>();
+            CatOf(1).jumpSoundPlayer.PlaySound(Vector3.zero, 1f, 0.8f, 0.3f);
+            AudioSource late = Object.FindObjectsOfType<AudioSource>().Single(a => a.name == "_SoundObject" && !playing.Contains(a));
+            Run("wait 0.85");
+            Assert.True(late != null && late.isPlaying);
         }
 
         [Fact]
@@ -141,6 +148,16 @@ namespace Pounce.Tests
             Assert.Equal(car.carReverseForce, car.carReverseJoint.xDrive.maximumForce);
             Assert.True((car.carBody.constraints & RigidbodyConstraints.FreezePositionY) != 0);
             Assert.True(car.transform.position.x > 5f && car.wheel.eulerAngles.z > 180f);
+
+            // the cat that the dog runs to, on its left, is destroyed (as when its player leaves): the dog finds the
+            // cats again and turns to the other one, on its right
+            Cat gone = CatOf(0);
+            gone.body.transform.position = dog.mainBodySegment.position + new Vector3(-0.2f, 1.2f, 0f);
+            Run("wait 0.02");
+            float dogX = dog.mainBodySegment.position.x;
+            Object.Destroy(gone.gameObject);
+            Run("wait 1");
+            Assert.True(dog.mainBodySegment.position.x > dogX);
         }
 
         [Fact]

@@ -36,7 +36,7 @@ public class Dog : MonoBehaviour
 
 	void Update()
 	{
-		if (catTransforms == null || catTransforms.Count == 0)
+		if (catTransforms == null || catTransforms.Count == 0 || catTransforms.Exists(t => t == null))
 		{
 			FindCats();
 		}

@@ -43,7 +43,7 @@ public class ImpactSoundPlayer : MonoBehaviour
             audioSource.maxDistance = 99999;
             audioSource.PlayDelayed(delay);
             DontDestroyOnLoad(gameObject);
-            Destroy(gameObject, clip.length);
+            Destroy(gameObject, delay + clip.length / audioSource.pitch);
         }
     }
 }

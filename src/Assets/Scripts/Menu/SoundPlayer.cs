@@ -34,6 +34,6 @@ public class SoundPlayer : MonoBehaviour
         audioSource.maxDistance = 99999;
         audioSource.PlayDelayed(delay);
         DontDestroyOnLoad(gameObject);
-        Destroy(gameObject, clip.length);
+        Destroy(gameObject, delay + clip.length / pitch);
     }
 }
