@@ -131,7 +131,7 @@ public class GameManager : MonoBehaviour
             {
                 if(levelGroupsCopy[i].Count > 0)
                 {
-                    if(levelGroupsCopy[i].Contains(lastLevelName))// If we find our lastLevelName, remove it from this copy
+                    if(levelGroupsCopy[i].Contains(lastLevelName) && levelGroupsCopy.Count > 1)// If we find our lastLevelName, remove it from this copy (unless it is the only group)
                     {
                         levelGroupsCopy.RemoveAt(i);
                     }
@@ -370,7 +370,7 @@ public class GameManager : MonoBehaviour
     {
         // Make a list of indexes into the available cat prefabs
         List<int> availableCatIndexes = new List<int>();
-        for(int i = 0; i < gameConfig.catPrefabs.Count; i++)
+        for(int i = 0; i < GameConfig.catPrefabs.Count; i++)
         {
             availableCatIndexes.Add(i);
         }
