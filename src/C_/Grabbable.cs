@@ -40,6 +40,7 @@ public class Grabbable : MonoBehaviour
     protected virtual void Start()
     {
         defaultOwnerId = PhotonView.OwnerActorNr;
+        lastSafePosition = transform.position;
     }
 
     protected virtual void Update()

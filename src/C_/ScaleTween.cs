@@ -34,8 +34,8 @@ public class ScaleTween : MonoBehaviour
   {
     if (isScaling)
     {
-      transform.localScale = Vector3.Lerp(startingScale, targetScale, scaleCurve.Evaluate(scaleTimer / scaleDuration));
       scaleTimer += Time.deltaTime;
+      transform.localScale = Vector3.Lerp(startingScale, targetScale, scaleCurve.Evaluate(scaleTimer / scaleDuration));
       if (scaleTimer >= scaleDuration)
       {
         // Animation has finished

@@ -251,7 +251,7 @@ public class LevelManager : MonoBehaviourPunCallbacks
       else
       {
         Cat localCat = cats.Find(c => c.PhotonView.IsMine);
-        if (!localCat.hasVotedToRestartLevel)
+        if (localCat != null && !localCat.hasVotedToRestartLevel)
         {
           localCat.PhotonView.RPC("VoteToRestartLevel", RpcTarget.All);
         InGameUI.Instance.restartInstructionText.text = "You have voted to restart the level\nWaiting for others";

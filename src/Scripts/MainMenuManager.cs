@@ -114,7 +114,7 @@ public class MainMenuManager : MonoBehaviourPunCallbacks
         foreach (TextMeshPro text in menuOptions)
         {
           text.transform.localScale = Vector3.zero;
-          text.transform.DOScale(1.0f, 1.0f).SetEase(Ease.OutBounce);
+          text.transform.DOScale(text == menuOptions[selectedMenuOptionIndex] ? 1.5f : 1.0f, 1.0f).SetEase(Ease.OutBounce);
         }
         isShowingMenuOptions = true;
         return;
@@ -190,7 +190,7 @@ public class MainMenuManager : MonoBehaviourPunCallbacks
     menuOptions[selectedMenuOptionIndex].DOColor(menuOptionSelectedColor, 0.1f);
     menuOptions[selectedMenuOptionIndex].transform.DOScale(1.5f, 0.2f);
 
-    menuOptions[selectedMenuOptionIndex].GetComponent<Rigidbody>().AddForceAtPosition(Vector3.up * Random.Range(20.0f, 50.0f), transform.position + Vector3.right * Random.Range(-1f, 1f), ForceMode.Impulse);
+    menuOptions[selectedMenuOptionIndex].GetComponent<Rigidbody>().AddForceAtPosition(Vector3.up * Random.Range(20.0f, 50.0f), menuOptions[selectedMenuOptionIndex].transform.position + Vector3.right * Random.Range(-1f, 1f), ForceMode.Impulse);
     PushCatsOffTextSurface(menuOptions[selectedMenuOptionIndex].GetComponent<Surface>());
     menuOptionNavigationSound.Play();
   }

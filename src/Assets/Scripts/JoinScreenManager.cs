@@ -192,7 +192,7 @@ public class JoinScreenManager : MonoBehaviourPunCallbacks {
 	#region player switch in/out logic
 
 	private IEnumerator AddPlayerRoutine(int playerNumber, InputDevice inputDevice, bool useKeyboard, CustomController customController) {
-		if (abandonedPlayerNumbers.Count > 0) {
+		if (customController == null && abandonedPlayerNumbers.Count > 0) {
 			playerNumber = abandonedPlayerNumbers[0];
 			abandonedPlayerNumbers.RemoveAt(0);
 		}
@@ -215,9 +215,15 @@ public class JoinScreenManager : MonoBehaviourPunCallbacks {
 
 			joinSound.Play();
 			yield return new WaitForSeconds(0.2f);
+			if (!GameManager.Instance.localPlayers.Contains(localPlayer)) {
+				yield break;
+			}
 			readyStateUIs[localPlayer.playerNumber].ShowEnterGameState();
 
 			yield return new WaitForSeconds(0.5f);
+			if (!GameManager.Instance.localPlayers.Contains(localPlayer)) {
+				yield break;
+			}
 			Vector3 spawnPoint = controllerSpawnPositions[localPlayer.playerNumber].position;
 			spawnPoint.y += Random.Range(-0.5f, 0.5f);
 			HangingController hangingController = Instantiate(hangingControllerPrefab, spawnPoint, Quaternion.Euler(0, 0, Random.Range(-10f, 10f)));
@@ -235,7 +241,9 @@ public class JoinScreenManager : MonoBehaviourPunCallbacks {
 		HangingController[] hangingControllers = FindObjectsOfType<HangingController>();
 		List<HangingController> hangingControllerList = new List<HangingController>(hangingControllers);
 		HangingController hangingController = hangingControllerList.Find(h => h.assignedToPlayerNumber == localPlayer.playerNumber);
-		Destroy(hangingController.gameObject);
+		if (hangingController != null) {
+			Destroy(hangingController.gameObject);
+		}
 
 		readyStateUIs[localPlayer.playerNumber].ShowInitialState();
 

@@ -161,7 +161,7 @@ public class OnlineGameWaitingRoomManager : MonoBehaviourPunCallbacks
                 localPlayer = GameManager.Instance.AddLocalPlayer(playerNumber, PhotonNetwork.LocalPlayer.NickName, InputManager.ActiveDevice, true, null,
                     Random.Range(0, GameManager.Instance.GameConfig.catPrefabs.Count));
 
-                PhotonView catPhotonView = PhotonNetwork.Instantiate("Network Prefabs/Cats/" + GameManager.Instance.GameConfig.catPrefabs[Random.Range(0, GameManager.Instance.GameConfig.catPrefabs.Count)].name,
+                PhotonView catPhotonView = PhotonNetwork.Instantiate("Network Prefabs/Cats/" + GameManager.Instance.GameConfig.catPrefabs[localPlayer.startingCatIndex].name,
                     catSpawnPositions[playerNumber].position, Quaternion.identity).
                     GetComponent<PhotonView>();
 
