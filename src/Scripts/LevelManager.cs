@@ -263,7 +263,7 @@ public class LevelManager : MonoBehaviourPunCallbacks
   private void OnPhotonEventReceived(EventData photonEventData)
   {
     // End the round
-    if (photonEventData.Code == 1)
+    if (photonEventData.Code == PhotonPropertyKeys.EndRoundEventCode)
     {
       Debug.Log("Photon Event: Calling EndRound()");
       EndRound();
@@ -569,7 +569,7 @@ public class LevelManager : MonoBehaviourPunCallbacks
         else
         {
           RaiseEventOptions options = new RaiseEventOptions { Receivers = ReceiverGroup.All };
-          PhotonNetwork.RaiseEvent(1, null, options, SendOptions.SendReliable);
+          PhotonNetwork.RaiseEvent(PhotonPropertyKeys.EndRoundEventCode, null, options, SendOptions.SendReliable);
         }
       }
     }
