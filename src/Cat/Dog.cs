@@ -42,13 +42,13 @@ public class Dog : MonoBehaviour
 		}
 		
 		Transform chosenClosestCat = null;
-		float closestCatPosMagnitude = 100000;
+		float closestCatDistance = 100000;
 		for (int i = 0; i < catTransforms.Count; i++)
 		{
-			var catTransformCatPosMagnitude = Vector3.Distance(mainBodySegment.position, catTransforms[i].position);
-			if (catTransformCatPosMagnitude < closestCatPosMagnitude)
+			var catDistance = Vector3.Distance(mainBodySegment.position, catTransforms[i].position);
+			if (catDistance < closestCatDistance)
 			{
-				closestCatPosMagnitude = catTransformCatPosMagnitude;
+				closestCatDistance = catDistance;
 				chosenClosestCat = catTransforms[i];
 			}
 		}

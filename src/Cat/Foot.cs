@@ -121,8 +121,8 @@ public class Foot : MonoBehaviour
 			// with triangle colliders, this bugfix raycast basically just makes sure the foot never exists the bounds of the cat
 			bool didHit = false;
 			var hitpoint = Vector3.zero;
-			var height = transform.position - legOrigin.position;
-			RaycastHit[] hits = Physics.RaycastAll(new Ray(legOrigin.position, height.normalized), height.magnitude);
+			var footOffset = transform.position - legOrigin.position;
+			RaycastHit[] hits = Physics.RaycastAll(new Ray(legOrigin.position, footOffset.normalized), footOffset.magnitude);
 			for (int i = 0; i < hits.Length; i++)
 			{
 				var surface = hits[i].collider.GetComponentInParent<Surface>();
@@ -135,7 +135,7 @@ public class Foot : MonoBehaviour
 
 					var hitNormal = hits[i].normal;
 					Debug.DrawRay(hits[i].point, hitNormal, Color.red);
-					if (Mathf.Abs(Vector3.Dot(height.normalized, hitNormal)) >= 0.8f)
+					if (Mathf.Abs(Vector3.Dot(footOffset.normalized, hitNormal)) >= 0.8f)
 					{
 						hitpoint = hits[i].point;
 						didHit = true;

@@ -46,17 +46,17 @@ public class LevelSelectScreenUI : MonoBehaviour
 	{
 		for (int i = 0; i < SceneManager.sceneCountInBuildSettings; i++)
 		{
-			string sceneScenePath = SceneUtility.GetScenePathByBuildIndex(i);
-			string[] scenePathParts = sceneScenePath.Split('/');
+			string scenePath = SceneUtility.GetScenePathByBuildIndex(i);
+			string[] scenePathParts = scenePath.Split('/');
 			string levelName = scenePathParts[scenePathParts.Length - 1];
 			levelName = levelName.Substring(0, levelName.Length - 6);
 			Transform container = null;
 
-			if (sceneScenePath.Contains("Levels/"))
+			if (scenePath.Contains("Levels/"))
 			{
 				container = levelsButtonContainer;
 			}
-			else if (sceneScenePath.Contains("LevelsInProgress/"))
+			else if (scenePath.Contains("LevelsInProgress/"))
 			{
 				container = levelsInProgressButtonContainer;
 			}

@@ -112,16 +112,16 @@ public class OnlineGameWaitingRoomManager : MonoBehaviourPunCallbacks
             playerReadyStates[i].playerNameText.text = "waiting\nfor player";
         }
 
-        foreach (Photon.Realtime.Player localPhotonPlayer in PhotonNetwork.PlayerList)
+        foreach (Photon.Realtime.Player photonPlayer in PhotonNetwork.PlayerList)
         {
-            int playerNumber = localPhotonPlayer.GetPlayerNumber();
+            int playerNumber = photonPlayer.GetPlayerNumber();
             if (playerNumber >= 0)
             {
-                playerReadyStates[playerNumber].playerNameText.text = localPhotonPlayer.NickName;
+                playerReadyStates[playerNumber].playerNameText.text = photonPlayer.NickName;
 
                 bool wasReady = playerReadyStates[playerNumber].ready.activeSelf;
 
-                playerReadyStates[playerNumber].ready.SetActive(GameManager.Instance.IsPlayerReady(localPhotonPlayer));
+                playerReadyStates[playerNumber].ready.SetActive(GameManager.Instance.IsPlayerReady(photonPlayer));
 
                 if (wasReady == false && playerReadyStates[playerNumber].ready.activeSelf)
                 {

@@ -17,34 +17,34 @@ public class LocalPlayerStats
     
     public string GetBestStatAwardText()
     {
-        float howPoliteYouWere = -1;
+        float bestAward = -1;
         string result = "";
 
         float catsClawedAward = numCatsClawed / 10.0f;
-        if (catsClawedAward > howPoliteYouWere)
+        if (catsClawedAward > bestAward)
         {
-            howPoliteYouWere = catsClawedAward;
+            bestAward = catsClawedAward;
             result = "clawed other cats " + numCatsClawed + " times";
         }
 
         float timeWithFishAward = timeWithFish * 2;
-        if (timeWithFishAward > howPoliteYouWere)
+        if (timeWithFishAward > bestAward)
         {
-            howPoliteYouWere = timeWithFishAward;
+            bestAward = timeWithFishAward;
             result = "spent " + timeWithFish.ToString("##0") + " seconds holding the fish";
         }
 
         float fishGrabbedAward = numTimesFishGrabbed * 3;
-        if (fishGrabbedAward > howPoliteYouWere)
+        if (fishGrabbedAward > bestAward)
         {
-            howPoliteYouWere = fishGrabbedAward;
+            bestAward = fishGrabbedAward;
             result = "got the fish " + numTimesFishGrabbed + " times";
         }
 
         float knockItemsAward = numItemsKnockedOnFloor * 2;
-        if (knockItemsAward > howPoliteYouWere)
+        if (knockItemsAward > bestAward)
         {
-            howPoliteYouWere = knockItemsAward;
+            bestAward = knockItemsAward;
             result = "knocked " + numItemsKnockedOnFloor + " things onto the floor";
         }
 
