@@ -404,7 +404,7 @@ public class Cat : MonoBehaviour, IPunObservable, IGrabber
             
             if (footRemoveEffectPrefab != null)
             {
-                GameObject footRemoveEffectInstance = GameObject.Instantiate(footRemoveEffectPrefab, footPosition, Quaternion.identity) as GameObject;
+                GameObject footRemoveEffectInstance = GameObject.Instantiate(footRemoveEffectPrefab, footPosition, Quaternion.identity);
                 Destroy(footRemoveEffectInstance, 5f);
             }
 
