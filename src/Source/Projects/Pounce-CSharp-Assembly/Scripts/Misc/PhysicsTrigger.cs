@@ -43,7 +43,7 @@ public class PhysicsTrigger : MonoBehaviour
         if (otherRB != null)
         {
             // Don't track the player player torso.....
-            if (otherRB.gameObject.layer != 9)
+            if (otherRB.gameObject.layer != Layers.FOREGROUND_DOODAD_INT)
             {
                 if (otherBodies.Contains(otherRB) == false)
                 {
